@@ -1,0 +1,9 @@
+namespace LanvoDor.Platform.Layer2.Company.Schema.Input
+{
+    internal class InstanceUpdateAliasParams
+    {
+        public InstanceUpdateAliasParams()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace LanvoDor.Security.Permission.Client.Schema
+{
+    /// <summary>
+    /// Adds no members; a service result is exactly a BaseResult.
+    /// </summary>
+    public class ServiceResult : BaseResult
+    {
+    }
+}

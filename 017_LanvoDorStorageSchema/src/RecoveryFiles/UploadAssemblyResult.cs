@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+
+namespace LanvoDor.Storage.Schema.RecoveryFiles
+{
+    [DataContract]
+    public class UploadAssemblyResult
+    {
+        public UploadAssemblyResult() { }
+    }
+}

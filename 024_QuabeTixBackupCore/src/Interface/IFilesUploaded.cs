@@ -1,0 +1,9 @@
+namespace QuabeTix.Backup.Core.Interface
+{
+    /// <summary>
+    /// Empty class; it declares no members.
+    /// </summary>
+    class IFilesUploaded
+    {
+    }
+}

@@ -1,0 +1,183 @@
+namespace LanvoDor.Diagnostic.Tracking.Schema {
+    /// <summary>
+    /// Plain-model log entry, serialized by both XmlSerializer and DataContractSerializer under the
+    /// same versioned namespace. Renaming a type, property or namespace breaks callers bound to
+    /// that contract.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.lanvodor.example/tracking/trackingdomainmodel_004.xsd")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://schemas.lanvodor.example/tracking/trackingdomainmodel_004.xsd", IsNullable=false)]
+    [System.Runtime.Serialization.DataContractAttribute(Name="Log", Namespace="http://schemas.lanvodor.example/tracking/trackingdomainmodel_004.xsd")]
+    public class Log {
+        
+        private long idField;
+        
+        private System.DateTime timestampField;
+        
+        private System.DateTime logTimeField;
+        
+        private int severityField;
+        
+        private string codeField;
+        
+        private string titleField;
+        
+        private string instanceField;
+        
+        private System.Nullable<System.Guid> componentIDField;
+        
+        private System.Nullable<System.Guid> transactionKeyField;
+        
+        private string hostField;
+        
+        private long extendLogIDField;
+        
+        private ExtendLog extendLogField;
+        
+        /// <summary>
+        /// Both timestamps start from the same fixed tick count, not from the clock. A fresh
+        /// instance carries that value until a caller sets real times.
+        /// </summary>
+        public Log() {
+            this.timestampField = new System.DateTime(599266080000000000L);
+            this.logTimeField = new System.DateTime(599266080000000000L);
+        }
+        
+        [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual long ID {
+            get {
+                return this.idField;
+            }
+            set {
+                this.idField = value;
+            }
+        }
+        
+        [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual System.DateTime Timestamp {
+            get {
+                return this.timestampField;
+            }
+            set {
+                this.timestampField = value;
+            }
+        }
+        
+        [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual System.DateTime LogTime {
+            get {
+                return this.logTimeField;
+            }
+            set {
+                this.logTimeField = value;
+            }
+        }
+        
+        [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual int Severity {
+            get {
+                return this.severityField;
+            }
+            set {
+                this.severityField = value;
+            }
+        }
+        
+        [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+        [System.ComponentModel.DataAnnotations.MaxLengthAttribute(450)]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual string Code {
+            get {
+                return this.codeField;
+            }
+            set {
+                this.codeField = value;
+            }
+        }
+        
+        [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+        [System.ComponentModel.DataAnnotations.MaxLengthAttribute(256)]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual string Title {
+            get {
+                return this.titleField;
+            }
+            set {
+                this.titleField = value;
+            }
+        }
+        
+        [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+        [System.ComponentModel.DataAnnotations.MaxLengthAttribute(256)]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual string Instance {
+            get {
+                return this.instanceField;
+            }
+            set {
+                this.instanceField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual System.Nullable<System.Guid> ComponentID {
+            get {
+                return this.componentIDField;
+            }
+            set {
+                this.componentIDField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual System.Nullable<System.Guid> TransactionKey {
+            get {
+                return this.transactionKeyField;
+            }
+            set {
+                this.transactionKeyField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        [System.ComponentModel.DataAnnotations.MaxLengthAttribute(15)]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual string Host {
+            get {
+                return this.hostField;
+            }
+            set {
+                this.hostField = value;
+            }
+        }
+        
+        [System.ComponentModel.DataAnnotations.RequiredAttribute()]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual long ExtendLogID {
+            get {
+                return this.extendLogIDField;
+            }
+            set {
+                this.extendLogIDField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public virtual ExtendLog ExtendLog {
+            get {
+                return this.extendLogField;
+            }
+            set {
+                this.extendLogField = value;
+            }
+        }
+    }
+}

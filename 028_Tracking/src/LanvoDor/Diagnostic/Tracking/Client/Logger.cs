@@ -194,7 +194,7 @@ namespace LanvoDor.Diagnostic.Tracking.Client
         {
             LogEntryCustom logEntryField = new LogEntryCustom();
             logEntryField.AppName = appNameField;
-            logEntryField.Severity = traceEvent;
+            logEntryField.Severity = (System.Diagnostics.TraceEventType)traceEvent;
             logEntryField.IsCore = IsCore;
             logEntryField.Log.LogTime = logEntryField.TimeStamp;
             logEntryField.Log.Code = code;
@@ -279,7 +279,7 @@ namespace LanvoDor.Diagnostic.Tracking.Client
         {
             LogEntryCustom logEntryField = new LogEntryCustom();
             logEntryField.AppName = appNameField;
-            logEntryField.Severity = traceEvent;
+            logEntryField.Severity = (System.Diagnostics.TraceEventType)traceEvent;
             logEntryField.IsCore = IsCore;
             logEntryField.Log.LogTime = logEntryField.TimeStamp;
             logEntryField.Log.Code = code;

@@ -141,7 +141,7 @@ namespace QuabeTix.Backup.App
             // below.
             GetServiceProvider();
 
-            SplashScreen splashScreen = new SplashScreen(typeof(App).Assembly, "../images/cloud.png");
+            SplashScreen splashScreen = new SplashScreen(typeof(App).Assembly, "images/cloud.png");
             // Shown without auto-close and as topmost; it is closed explicitly once the main
             // window is visible.
             splashScreen.Show(false, true);

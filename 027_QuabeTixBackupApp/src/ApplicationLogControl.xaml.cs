@@ -12,7 +12,6 @@ using System.Threading;
 using System.ServiceProcess;
 using QuabeTix.Backup.Schema.Cloud;
 using QuabeTix.Backup.Core.Properties;
-using NodoAgenteBackup.Schema.Cloud;
 using Telerik.Windows.Data;
 
 namespace QuabeTix.Backup.App

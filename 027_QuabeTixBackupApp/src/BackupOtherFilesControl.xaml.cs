@@ -1,5 +1,4 @@
 using QuabeTix.Backup.App.Interface;
-using QuabeTix.Backup.App.Windows;
 using QuabeTix.Backup.Core;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;

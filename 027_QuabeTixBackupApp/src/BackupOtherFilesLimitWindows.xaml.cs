@@ -10,7 +10,6 @@ using QuabeTix.Backup.App.Interface;
 using QuabeTix.Backup.Core;
 using QuabeTix.Backup.Schema;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 
 namespace QuabeTix.Backup.App
 {

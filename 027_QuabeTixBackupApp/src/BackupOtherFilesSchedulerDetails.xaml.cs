@@ -1,5 +1,4 @@
 using QuabeTix.Backup.App.Interface;
-using QuabeTix.Backup.App.Utils;
 using QuabeTix.Backup.Core;
 using QuabeTix.Backup.Core.Properties;
 using QuabeTix.Backup.Core.Utils;

@@ -1,5 +1,4 @@
 using LanvoDor.Auth.Schema;
-using QuabeTix.Backup.App.Extensions;
 using QuabeTix.Backup.App.Interface;
 using QuabeTix.Backup.Core;
 using QuabeTix.Backup.Core.Exceptions;
@@ -23,7 +22,6 @@ using Microsoft.ApplicationInsights.DataContracts;
 using Telerik.Windows.Data;
 using System.ServiceProcess;
 using System.Resources;
-using Microsoft.AspNetCore.Mvc;
 
 namespace QuabeTix.Backup.App
 {

@@ -15,7 +15,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ScheduleView;
 using Telerik.Windows.Data;
 
 namespace QuabeTix.Backup.App

@@ -1,7 +1,6 @@
 namespace QuabeTix.Backup.App
 {
 	using QuabeTix.Backup.Core;
-	using QuabeTix.Backup.App.Class;
 	using System;
 	using System.Collections.Generic;
 	using Schema = Backup.Schema;
@@ -20,21 +19,13 @@ namespace QuabeTix.Backup.App
 	using Process = System.Diagnostics.Process;
 	using QuabeTix.Backup.App.Interface;
 	using Microsoft.ApplicationInsights;
-	using QuabeTix.Backup.App.Windows;
 	using Newtonsoft.Json.Linq;
 	using Newtonsoft.Json;
 	using System.Collections;
 	using QuabeTix.Backup.Schema;
-	using QuabeTix.Backup.App.Validations;
-	using QuabeTix.Backup.App.Util;
 
 	public partial class BackupUserControl : UserControl
 	{
-		/// <summary>
-		/// Raised so the hosting window can swap views; this control never invokes it itself.
-		/// </summary>
-		public delegate void ChangeViewDelegate();
-
 		IAWSManager _awsManger;
 		IToken _token;
 		IMainWindowViewModel _mainWindowViewModel;

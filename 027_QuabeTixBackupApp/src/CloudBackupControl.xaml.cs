@@ -17,7 +17,6 @@ using QuabeTix.Backup.Schema;
 //Telerik
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 
 
 //others

@@ -10,7 +10,6 @@ using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Core;
 using Telerik.Windows.Controls;
 using QuabeTix.Backup.Schema;
-using QuabeTix.Backup.App.Domain.ViewModel;
 using System.Threading.Tasks;
 using QuabeTix.Backup.Core.CustomException;
 

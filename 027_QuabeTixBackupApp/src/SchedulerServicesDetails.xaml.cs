@@ -9,10 +9,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
-using Microsoft.AspNetCore.Mvc.Infrastructure;
 using System.ServiceProcess;
 using System.Collections.Generic;
-using Telerik.Windows.Controls.ScheduleView;
 
 namespace QuabeTix.Backup.App
 {

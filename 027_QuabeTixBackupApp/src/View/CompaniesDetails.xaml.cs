@@ -1,6 +1,5 @@
 using System.Windows;
 using QuabeTix.Backup.App.Interface;
-using QuabeTix.Backup.App.Resources;
 
 namespace QuabeTix.Backup.App.View
 {

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Markup;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 
@@ -49,6 +50,8 @@ namespace Telerik.Windows.Controls
         public PropertyRelation Relation { get; set; }
     }
 
+    // Items is the grid's own collection below, so XAML content goes to Columns.
+    [ContentProperty("Columns")]
     public class RadGridView : DataGrid
     {
         public static new readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
@@ -61,7 +64,14 @@ namespace Telerik.Windows.Controls
             CanUserDeleteRows = false;
         }
 
+        private DataItemCollection items;
+
         public bool ShowGroupPanel { get; set; }
+
+        public new DataItemCollection Items => items ??= new DataItemCollection(base.Items);
+
+        /// <summary>A copy of the selected rows.</summary>
+        public new ObservableCollection<object> SelectedItems => new ObservableCollection<object>(base.SelectedItems.Cast<object>());
 
         public ObservableCollection<GridViewTableDefinition> ChildTableDefinitions { get; } = new ObservableCollection<GridViewTableDefinition>();
 

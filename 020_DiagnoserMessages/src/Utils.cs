@@ -12,7 +12,7 @@ namespace DiagnoserMessages
         /// </summary>
         private static string Directory
         {
-            get { return System.IO.Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName; }
+            get { return System.IO.Directory.GetParent(System.Windows.Forms.Application.ExecutablePath).FullName; }
         }
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace DiagnoserMessages
         /// </summary>
         private static string DirectoryDebugDB
         {
-            get { return getParent(Process.GetCurrentProcess().MainModule.FileName, 3); }
+            get { return getParent(System.Windows.Forms.Application.ExecutablePath, 3); }
         }
 
         /// <summary>

@@ -1,0 +1,41 @@
+using System;
+using System.Reflection;
+
+namespace LanvoDor.Common.ManageException
+{
+    /// <summary>
+    /// Builds the default exception of type TException for the failing method and throws it.
+    /// </summary>
+    public static class ManagerException
+    {
+        public const string DetailKey = "Detail";
+
+        public static void Throw<TException>(MethodBase method, string message, int errorCode, string detail = null)
+            where TException : BaseException, new()
+        {
+            throw WithDetail(new TException().getDefault(method, message, errorCode), detail);
+        }
+
+        /// <summary>
+        /// Wraps a caught exception: the new one keeps it as its inner exception.
+        /// </summary>
+        public static void Throw<TInner, TException>(MethodBase method, TInner innerException, string detail = null)
+            where TInner : Exception where TException : BaseException, new()
+        {
+            throw WithDetail(new TException().getDefault(method, innerException), detail);
+        }
+
+        public static void Throw<TInner, TException>(MethodBase method, TInner innerException, int errorCode, string detail = null)
+            where TInner : Exception where TException : BaseException, new()
+        {
+            throw WithDetail(new TException().getDefault(errorCode, method, innerException), detail);
+        }
+
+        private static BaseException WithDetail(BaseException exception, string detail)
+        {
+            if (detail != null)
+                exception.Data[DetailKey] = detail;
+            return exception;
+        }
+    }
+}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using LanvoDor.Common.Base.Schema.Attributes;
 using LanvoDor.Common.Base.Schema.Parameters.Base;
 
 namespace LanvoDor.Storage.Schema.Parameters.Entities

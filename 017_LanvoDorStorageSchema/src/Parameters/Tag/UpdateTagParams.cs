@@ -1,4 +1,3 @@
-using LanvoDor.Common.Base.Schema.Attributes;
 using LanvoDor.Common.Base.Schema.Parameters.Base;
 using LanvoDor.Storage.Schema.Tags;
 using System.Collections.Generic;

@@ -27,7 +27,7 @@ namespace LanvoDor.Common.Base.Schema
     }
 
     /// <summary>
-    /// A catalog entry: an entity with a name, a description and its creation date.
+    /// A catalog entry: an entity with a name, a description, a status and its creation date.
     /// </summary>
     [Serializable]
     [DataContract]
@@ -41,6 +41,9 @@ namespace LanvoDor.Common.Base.Schema
 
         [DataMember]
         public virtual DateTime CreationDate { get; set; }
+
+        [DataMember]
+        public virtual int StatusID { get; set; }
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace LanvoDor.Common.Base.Schema.Parameters.Base
@@ -9,18 +10,43 @@ namespace LanvoDor.Common.Base.Schema.Parameters.Base
     [DataContract]
     public class IdentityWorkParams
     {
+        public IdentityWorkParams() { }
+
+        public IdentityWorkParams(Guid identityWorkID)
+        {
+            IdentityWorkID = identityWorkID;
+        }
+
         [DataMember]
         public Guid IdentityWorkID { get; set; }
+
+        /// <summary>
+        /// The resource the call works on, where it names one.
+        /// </summary>
+        [DataMember]
+        public Guid ResourceID { get; set; }
     }
 
     [DataContract]
     public class PagingParams
     {
+        public PagingParams() { }
+
+        public PagingParams(int pageSize, int pageNumber, IList<OrderParams> orderParams)
+        {
+            PageSize = pageSize;
+            PageNumber = pageNumber;
+            OrderParams = orderParams;
+        }
+
         [DataMember]
         public int PageNumber { get; set; }
 
         [DataMember]
         public int PageSize { get; set; }
+
+        [DataMember]
+        public IList<OrderParams> OrderParams { get; set; }
     }
 
     /// <summary>
@@ -52,9 +78,8 @@ namespace LanvoDor.Common.Base.Schema.Parameters.Base
     {
         public QueryParams() { }
 
-        public QueryParams(Guid identityWorkID, string query, PagingParams paging)
+        public QueryParams(Guid identityWorkID, string query, PagingParams paging) : base(identityWorkID)
         {
-            IdentityWorkID = identityWorkID;
             Query = query;
             Paging = paging;
         }
@@ -67,11 +92,21 @@ namespace LanvoDor.Common.Base.Schema.Parameters.Base
     }
 
     /// <summary>
-    /// The new name and description of one catalog entry.
+    /// The new name, description and status of one catalog entry.
     /// </summary>
     [DataContract]
     public class UpdateCatalogParams
     {
+        public UpdateCatalogParams() { }
+
+        public UpdateCatalogParams(Guid id, string name, string description, int statusID)
+        {
+            ID = id;
+            Name = name;
+            Description = description;
+            StatusID = statusID;
+        }
+
         [DataMember]
         public Guid ID { get; set; }
 
@@ -80,5 +115,8 @@ namespace LanvoDor.Common.Base.Schema.Parameters.Base
 
         [DataMember]
         public string Description { get; set; }
+
+        [DataMember]
+        public int StatusID { get; set; }
     }
 }

@@ -1,0 +1,39 @@
+using System;
+using System.Linq;
+using LanvoDor.Common.Proxy;
+
+namespace Platform.Tests
+{
+    public class ServiceHelperTests
+    {
+        [Fact]
+        public void PostsTheParametersWithTheHeadersAndReturnsTheAnswer()
+        {
+            using var server = new LocalServer(r => (200, "\"hecho\""));
+            var key = Guid.NewGuid();
+
+            string answer = ServiceHelper.CallRestService(new CallServiceParams("Bearer abc", new Uri(server.Url + "api/Login"), key, new { Name = "svc" }));
+
+            var request = server.Requests.Single();
+            Assert.Equal("\"hecho\"", answer);
+            Assert.Equal(("POST", "/api/Login", "{\"Name\":\"svc\"}"), (request.Method, request.Path, request.Body));
+            Assert.Equal(("Bearer abc", key.ToString()), (request.Headers["Authorization"], request.Headers["TransactionKey"]));
+        }
+
+        [Fact]
+        public void AFailedCallThrowsWhatTheServiceSaid()
+        {
+            using var server = new LocalServer(r => r.Path == "/json"
+                ? (500, "{\"Message\":\"No existe\",\"ErrorCode\":12,\"TransactionID\":\"t1\"}")
+                : (404, "no encontrado"));
+
+            var ex = Assert.Throws<CallRestException>(() => ServiceHelper.CallRestServiceTransactions(Format.JSON, RestMethod.GET, "", new Uri(server.Url + "json"), Guid.Empty, null));
+            var plain = Assert.Throws<CallRestException>(() => ServiceHelper.CallRestService(Format.Json, RestMethod.Get, "", new Uri(server.Url + "plain")));
+
+            Assert.Equal((12, "t1"), (ex.ErrorCode, ex.TransactionID));
+            Assert.Contains("No existe", ex.Message);
+            Assert.Equal("no encontrado", plain.Message);
+            Assert.All(server.Requests, r => Assert.Equal("GET", r.Method));
+        }
+    }
+}

@@ -16,7 +16,7 @@ namespace QuabeTix.DynamicUtils
         /// <param name="json">Object serialized as JSON string.</param>
         /// <exception cref="JsonReaderException">When a JSON Parsing error occurs.</exception>
         /// <returns>Dynamic.Object containing the object from serialized from JSON.</returns>
-        public static dynamic ConvertToDynamic(string json)
+        public static dynamic ConvertToDynamic(this string json)
         {
             // Every "$" is removed from the text, including those inside values, before
             // deserializing; null json throws before parsing.

@@ -4,37 +4,23 @@ using Newtonsoft.Json;
 namespace QuabeTix.DynamicUtils
 {
     /// <summary>
-    /// JSON writer for the XML conversions: keeps the property names Json.NET gives XML
-    /// ("@" for attributes, element names with or without their prefix) and leaves out the
-    /// namespace declarations ("@xmlns", "@xmlns:x") that Json.NET writes back for elements
-    /// whose declaration was removed.
+    /// JSON writer for the XML conversions: drops the "@" and "#" Json.NET puts before attribute
+    /// and text names, so an attribute reads as a plain child (add.@value becomes add.value, the
+    /// form of the products' configuration keys such as "configuration.appSettings.add[0].value").
     /// </summary>
     public class CustomJsonWriter : JsonTextWriter
     {
-        private bool skipValue;
-
         public CustomJsonWriter(TextWriter textWriter) : base(textWriter)
         {
         }
 
         public override void WritePropertyName(string name)
         {
-            if (name == "@xmlns" || name.StartsWith("@xmlns:"))
+            if (name.StartsWith("@") || name.StartsWith("#"))
             {
-                skipValue = true;
-                return;
+                name = name.Substring(1);
             }
             base.WritePropertyName(name);
-        }
-
-        public override void WriteValue(string value)
-        {
-            if (skipValue)
-            {
-                skipValue = false;
-                return;
-            }
-            base.WriteValue(value);
         }
     }
 }

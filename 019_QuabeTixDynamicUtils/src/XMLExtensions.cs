@@ -56,7 +56,7 @@ namespace QuabeTix.DynamicUtils
                 .Where(a => a.IsNamespaceDeclaration).Remove();
             var jsonText = new StringBuilder();
             var jsonSerializer = JsonSerializer.Create();
-            // CustomJsonWriter shapes the property names the JsonExtensions key constants expect.
+            // CustomJsonWriter drops the "@" of attribute names, so keys read as the configuration paths.
             jsonSerializer.Serialize(new CustomJsonWriter(new StringWriter(jsonText)), doc);
             var json = jsonText.ToString();
             dynamic record = JsonConvert.DeserializeObject(json, typeof(ExpandoObject));

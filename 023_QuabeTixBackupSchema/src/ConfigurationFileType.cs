@@ -9,6 +9,11 @@ namespace QuabeTix.Backup.Schema
     public enum ConfigurationFileType
     {
         IniFile = 1,
-        XmlFile = 2
+        XmlFile = 2,
+        // The product constants' names: configuration.ini and the .properties files are read
+        // as key=value lines, the .config files as XML.
+        INI = IniFile,
+        PROPERTIES = IniFile,
+        CONFIG = XmlFile
     }
 }

@@ -5,6 +5,7 @@ namespace QuabeTix.Backup.Schema
     /// </summary>
     public enum RunningActionsCategories
     {
-        UploadFile
+        UploadFile,
+        SaveFile
     }
 }

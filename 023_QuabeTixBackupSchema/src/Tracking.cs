@@ -14,6 +14,10 @@ namespace QuabeTix.Backup.Schema
             this.TrackingDetail = new TrackingDetail();
         }
 
+        public Tracking(TrackingType trackingType, string message) : this(trackingType, message, null)
+        {
+        }
+
         /// <summary>
         /// Gives the entry a new ID and the local time; MethodName is left null.
         /// </summary>

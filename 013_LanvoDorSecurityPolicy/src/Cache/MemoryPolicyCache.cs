@@ -1,7 +1,6 @@
 using LanvoDor.Common.Config;
 using LanvoDor.Common.Library.Public;
 using LanvoDor.Common.Library.Public.Cache;
-using LanvoDor.Common.Library.Public.Parameters;
 using LanvoDor.Security.Policy.Schema;
 using System;
 

@@ -8,7 +8,6 @@ using LanvoDor.Security.Token.Schema;
 using LanvoDor.Common.Proxy;
 using LanvoDor.Common.Library.Public;
 using LanvoDor.Common.Library.Public.Cache;
-using LanvoDor.Common.Library.Public.Parameters;
 
 namespace LanvoDor.Security.ACS.Client
 {
@@ -223,8 +222,8 @@ namespace LanvoDor.Security.ACS.Client
             /// <returns></returns>
             public LoginResult Login(string userName, string pasword, LoginType.LoginTypeEnum loginTypeEnum)
             {
-                // Any value other than Service is treated as a user login.
-                if (loginTypeEnum == LoginType.LoginTypeEnum.Service)
+                // Any value other than ServiceCredential is treated as a user login.
+                if (loginTypeEnum == LoginType.LoginTypeEnum.ServiceCredential)
                 {
                     var serviceCredential = new ServiceCredential();
                     serviceCredential.Name = userName;

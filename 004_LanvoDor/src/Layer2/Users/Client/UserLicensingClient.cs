@@ -96,9 +96,9 @@ namespace LanvoDor.Layer2.Users.Client
             var httpResponse = await _restClient.GetAsync(GETAPPSEP, authHeader);
             result = await httpResponse.ToAsync<List<UserAppDTO>>();
 
-            // The list is cached only when at least one app is Working; otherwise the next call
+            // The list is cached only when at least one app is Active; otherwise the next call
             // asks the service again.
-            if (result != null && result.Any(x => x.Status == AppStatusEnum.Working))
+            if (result != null && result.Any(x => x.Status == AppStatusEnum.Active))
             {
                 await _chmgr.SetAsync(keyname, result, cacheExpiration);
             }

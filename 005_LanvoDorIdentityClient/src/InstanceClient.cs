@@ -2,6 +2,7 @@ using LanvoDor.Common.Base.Schema.Parameters.Base;
 using LanvoDor.Common.Library.Public;
 using LanvoDor.Identity.Client.API_Caller;
 using LanvoDor.Identity.Schema;
+using InstanceUpdateParams = LanvoDor.Platform.Layer2.Company.Schema.Input.InstanceUpdateParams;
 using Serialize.Linq.Extensions;
 using System;
 using System.Collections.Generic;

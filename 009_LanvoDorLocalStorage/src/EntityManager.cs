@@ -18,11 +18,9 @@ using LanvoDor.Common.ManageException;
 using LanvoDor.Common.Library.Public;
 using LanvoDor.Storage.Schema.Parameters.Entities;
 using LanvoDor.Storage.Schema.Parameters.Entities.Manager;
-using LanvoDor.Storage.Schema.Parameters.Entities.Manager.Validate;
 using LanvoDor.LocalStorage.ManageException;
 using System.Data.SqlClient;
 using System.Data;
-using LanvoDor.Storage.Schema.Parameters.Entities.Login;
 
 namespace LanvoDor.LocalStorage
 {

@@ -157,32 +157,32 @@ namespace LanvoDor.LocalStorage
 
         public void Delete(List<Guid> objectsToDelete, Guid identityWorkID = default(Guid))
         {
-            entityManager.Delete(GetDeleteParams<T>(objectsToDelete, identityWorkID));
+            entityManager.Delete<T>(GetDeleteParams<T>(objectsToDelete, identityWorkID));
         }
 
         public void Delete<U>(List<Guid> objectsToDelete, Guid identityWorkID = default(Guid)) where U : BaseEntity
         {
-            entityManager.Delete(GetDeleteParams<U>(objectsToDelete, identityWorkID));
+            entityManager.Delete<U>(GetDeleteParams<U>(objectsToDelete, identityWorkID));
         }
 
         public async Task DeleteAsync(List<Guid> objectsToDelete, Guid identityWorkID = default(Guid))
         {
-            await entityManager.DeleteAsync(GetDeleteParams<T>(objectsToDelete, identityWorkID));
+            await entityManager.DeleteAsync<T>(GetDeleteParams<T>(objectsToDelete, identityWorkID));
         }
 
         public async Task DeleteAsync<U>(List<Guid> objectsToDelete, Guid identityWorkID = default(Guid)) where U : BaseEntity
         {
-            await entityManager.DeleteAsync(GetDeleteParams<U>(objectsToDelete, identityWorkID));
+            await entityManager.DeleteAsync<U>(GetDeleteParams<U>(objectsToDelete, identityWorkID));
         }
 
 
         public void BulkDelete(List<Guid> objectsToDelete, Guid identityWorkID = default(Guid))
         {
-            entityManager.BulkDelete(GetDeleteParams<T>(objectsToDelete, identityWorkID));
+            entityManager.BulkDelete<T>(GetDeleteParams<T>(objectsToDelete, identityWorkID));
         }
         public void BulkDelete<U>(List<Guid> objectsToDelete, Guid identityWorkID = default(Guid)) where U : BaseEntity
         {
-            entityManager.BulkDelete(GetDeleteParams<U>(objectsToDelete, identityWorkID));
+            entityManager.BulkDelete<U>(GetDeleteParams<U>(objectsToDelete, identityWorkID));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Reflection;
 
 namespace LanvoDor.Common.ManageException
@@ -10,10 +11,21 @@ namespace LanvoDor.Common.ManageException
     {
         public const string DetailKey = "Detail";
 
-        public static void Throw<TException>(MethodBase method, string message, int errorCode, string detail = null)
+        public static void Throw<TException>(MethodBase method, string message, int errorCode = 0, string detail = null)
             where TException : BaseException, new()
         {
             throw WithDetail(new TException().getDefault(method, message, errorCode), detail);
+        }
+
+        /// <summary>
+        /// With traceError the message also goes to the trace listeners before it is thrown.
+        /// </summary>
+        public static void Throw<TException>(MethodBase method, string message, string detail, bool traceError)
+            where TException : BaseException, new()
+        {
+            if (traceError)
+                Trace.TraceError(message);
+            throw WithDetail(new TException().getDefault(method, message), detail);
         }
 
         /// <summary>

@@ -30,11 +30,13 @@ namespace LanvoDor.Storage.SQLProvider.Mappings
         /// <param name="assembly">Assembly where are the mappings.</param>
         public BaseMappingContext(string conexion, Assembly assembly)
         {
+            _connectionString = conexion;
             _assembly = assembly;
         }
 
         public BaseMappingContext(DbConnection conexion, Assembly assembly)
         {            
+            _connection = conexion;
             _assembly = assembly;
         }
 
@@ -46,12 +48,14 @@ namespace LanvoDor.Storage.SQLProvider.Mappings
         /// <param name="type">Type of entity to load from assembly</param>
         public BaseMappingContext(string conexion, Assembly assembly, string type)
         {
+            _connectionString = conexion;
             _assembly = assembly;
             LoadTypeFromAssembly(type);
         }
 
         public BaseMappingContext(DbConnection conexion, Assembly assembly, string type)
         {
+            _connection = conexion;
             _assembly = assembly;
             LoadTypeFromAssembly(type);
         }

@@ -1,4 +1,5 @@
 using LanvoDor.Common.Config;
+using LanvoDor.Common.ManageException;
 using LanvoDor.Security.Policy.Expression;
 using LanvoDor.Security.Policy.ManageException;
 using LanvoDor.Security.Policy.Manager;

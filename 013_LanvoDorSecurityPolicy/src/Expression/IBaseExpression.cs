@@ -1,4 +1,3 @@
-using LanvoDor.Security.Policy.Expression.Expressions.AtributeModels;
 using LanvoDor.Security.Policy.Schema;
 using System.Collections.Generic;
 

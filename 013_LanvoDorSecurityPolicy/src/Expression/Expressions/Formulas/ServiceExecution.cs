@@ -1,7 +1,6 @@
 using LanvoDor.Common.Config;
 using LanvoDor.Common.ManageException;
 using LanvoDor.Common.Proxy;
-using LanvoDor.Security.Policy.Expression.Expressions.AtributeModels;
 using LanvoDor.Security.Policy.Expression.Expressions.Formulas;
 using LanvoDor.Security.Policy.ManageException;
 using LanvoDor.Security.Policy.Schema;

@@ -98,7 +98,7 @@ namespace LanvoDor.Security.Permission.Client
         /// </summary>
         /// <param name="permissionList">Lista de permisos a crear</param>
         /// <param name="identityWorkID">Identificador de rastreabilidad de procesos (OBLIGATORIO)</param>
-        public void CreatePermissions(List<Schema.Permission> permissionList, Guid identityWorkID)
+        public void CreatePermissions(List<Permission.Schema.Permission> permissionList, Guid identityWorkID)
         {
             // Unlike DeleteService, no check is made here on the list or the trace ID before the
             // request is sent.
@@ -176,7 +176,7 @@ namespace LanvoDor.Security.Permission.Client
         /// <param name="identityWorkID">Identificador de rastreabilidad de procesos (OBLIGATORIO)</param>
         /// <param name="pagingParams">Parametros de paginacion de datos(OPCIONAL)</param>
         /// <returns>Lista de Permisos</returns>
-        public List<Schema.Permission> GetPermissions(string expression, Guid identityWorkID, PagingParams pagingParams = null)
+        public List<Permission.Schema.Permission> GetPermissions(string expression, Guid identityWorkID, PagingParams pagingParams = null)
         {
             // Caller-supplied query string, as in GetServices. Its shape must suit the permission
             // search endpoint.
@@ -191,11 +191,11 @@ namespace LanvoDor.Security.Permission.Client
         /// <param name="identityWorkID">Identificador de rastreabilidad de procesos (OBLIGATORIO)</param>
         /// <param name="pagingParams">Parametros de paginacion de datos(OPCIONAL)</param>
         /// <returns>Lista de Permisos</returns>
-        public List<Schema.Permission> GetPermissionsByName(string name, Guid identityWorkID, PagingParams pagingParams = null)
+        public List<Permission.Schema.Permission> GetPermissionsByName(string name, Guid identityWorkID, PagingParams pagingParams = null)
         {
             // Substring match on the permission name, serialized and evaluated remotely like the
             // service search.
-            Expression<Func<Schema.Permission, bool>> expression = p => p.Name.Contains(name);
+            Expression<Func<Permission.Schema.Permission, bool>> expression = p => p.Name.Contains(name);
             var queryParams = SetQueryParams(expression.ToExpressionNode(), identityWorkID, pagingParams);
             return FindPermissions(queryParams);
         }
@@ -207,11 +207,11 @@ namespace LanvoDor.Security.Permission.Client
         /// <param name="identityWorkID">Identificador de rastreabilidad de procesos (OBLIGATORIO)</param>
         /// <param name="pagingParams">Parametros de paginacion de datos(OPCIONAL)</param>
         /// <returns>Lista de Permisos</returns>
-        public List<Schema.Permission> GetPermissionsByType(PermissionType type, Guid identityWorkID, PagingParams pagingParams = null)
+        public List<Permission.Schema.Permission> GetPermissionsByType(PermissionEnums.PermissionType type, Guid identityWorkID, PagingParams pagingParams = null)
         {
             // PermissionTypeID is an int, so the enum is cast. The filter carries the enum's
             // numeric value, so renumbering PermissionType changes which permissions match.
-            Expression<Func<Schema.Permission, bool>> expression = p => p.PermissionTypeID == (int)type;
+            Expression<Func<Permission.Schema.Permission, bool>> expression = p => p.PermissionTypeID == (int)type;
             var queryParams = SetQueryParams(expression.ToExpressionNode(), identityWorkID, pagingParams);
             return FindPermissions(queryParams);
         }
@@ -223,10 +223,10 @@ namespace LanvoDor.Security.Permission.Client
         /// <param name="identityWorkID">Identificador de rastreabilidad de procesos (OBLIGATORIO)</param>
         /// <param name="pagingParams">Parametros de paginacion de datos(OPCIONAL)</param>
         /// <returns>Lista de Permisos</returns>
-        public List<Schema.Permission> GetPermissionsByID(List<Guid> idList, Guid identityWorkID, PagingParams pagingParams = null)
+        public List<Permission.Schema.Permission> GetPermissionsByID(List<Guid> idList, Guid identityWorkID, PagingParams pagingParams = null)
         {
             // An empty idList matches no permissions.
-            Expression<Func<Schema.Permission, bool>> expression = p => idList.Contains(p.ID);
+            Expression<Func<Permission.Schema.Permission, bool>> expression = p => idList.Contains(p.ID);
             var queryParams = SetQueryParams(expression.ToExpressionNode(), identityWorkID, pagingParams);
             return FindPermissions(queryParams);
         }
@@ -450,7 +450,7 @@ namespace LanvoDor.Security.Permission.Client
         /// </summary>
         /// <param name="queryParams">expresion de busqueda de permisos</param>
         /// <returns>Lista de permisos para su deserializacion</returns>
-        private List<Schema.Permission> FindPermissions(QueryParams queryParams)
+        private List<Permission.Schema.Permission> FindPermissions(QueryParams queryParams)
         {
             var url = new Uri(permissionDomain + "api/Permission/Find");
             string json = CallService(url, queryParams);

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LanvoDor.Common.Base.Schema.Parameters.Base;
+using LanvoDor.Common.Library.Public;
+using LanvoDor.Security.Permission.Client;
+using LanvoDor.Security.Permission.ManageException;
+using LanvoDor.Security.Permission.Schema;
+using LanvoDor.Security.Policy.Cache;
+using LanvoDor.Security.Policy.Client;
+using LanvoDor.Security.Policy.Manager;
+using LanvoDor.Security.Policy.ManageException;
+using LanvoDor.Security.Policy.Repository;
+using LanvoDor.Security.Policy.Schema;
+using Serialize.Linq.Nodes;
+
+namespace Platform.Tests
+{
+    public class PolicyAndPermissionTests
+    {
+        sealed class FolderRepository(string root) : IPolicyRepository
+        {
+            public string Get(string fileName, string component) => File.ReadAllText(Path.Combine(root, component, fileName));
+        }
+
+        [Fact]
+        public void APolicyReadFromTheRepositoryAcceptsOrRejectsTheObjects()
+        {
+            string root = Directory.CreateTempSubdirectory().FullName;
+            var policy = new Policy { ID = Guid.NewGuid(), Name = "monto", CategoryID = 6, ExpressionTypeID = 1, Expression = "@Int32 > 100", StatusID = 1 };
+            Directory.CreateDirectory(Path.Combine(root, "ventas"));
+            File.WriteAllText(Path.Combine(root, "ventas", policy.ID + ".xml"), SerializerXml.SerializeObject(new List<Policy> { policy }));
+            PoliciesEvaluator.SetManager(new XMLPolicyManager(new MemoryPolicyCache(), new FolderRepository(root)));
+
+            PoliciesEvaluator.ValidatePolicy(new List<ValidateRequiredObjects> { new ValidateRequiredObjects { Object = 150 } }, policy.ID, "ventas");
+            var rejected = Assert.Throws<PolicyException>(() => PoliciesEvaluator.ValidatePolicy(new List<ValidateRequiredObjects> { new ValidateRequiredObjects { Object = 50 } }, policy.ID, "ventas"));
+            var missing = Assert.Throws<PolicyException>(() => PoliciesEvaluator.GetPolicy(Guid.Empty, "ventas"));
+
+            Assert.Equal(policy.ID, rejected.policyExpressionExceptionList.Single().PolicyID);
+            Assert.Equal(LanvoDor.Security.Policy.ManageException.ExceptionConstants.POLICYERRORCODE, missing.ErrorCode);
+        }
+
+        [Fact]
+        public void PermissionsAreFoundByNameAndDeletesAreCheckedBeforeSending()
+        {
+            var stored = new List<Permission> { new Permission { ID = Guid.NewGuid(), Name = "leer facturas" }, new Permission { ID = Guid.NewGuid(), Name = "borrar" } };
+            using var server = new LocalServer(r =>
+            {
+                var query = JsonSerializer.DeserializeObject<QueryParams>(r.Body);
+                var filter = JsonSerializer.DeserializeObjectNewtonsoft<ExpressionNode>(query.Query).ToBooleanExpression<Permission>().Compile();
+                return (200, JsonSerializer.SerializeObject(new GetPermissionListResult { Permissions = stored.Where(filter).ToList() }));
+            });
+            var client = new ServicePermissionClient(server.Url, "Bearer u");
+            var work = Guid.NewGuid();
+
+            var found = client.GetPermissionsByName("leer", work);
+            var refused = Assert.Throws<ServiceException>(() => client.DeleteService(new List<Guid> { Guid.NewGuid(), Guid.Empty }, work));
+
+            Assert.Equal(stored[0].ID, found.Single().ID);
+            Assert.Equal(ServicePermissionClient.DELETEELEMENTLIST, refused.Message);
+            Assert.Equal(("/api/Permission/Find", work), (server.Requests.Single().Path, JsonSerializer.DeserializeObject<QueryParams>(server.Requests.Single().Body).IdentityWorkID));
+        }
+    }
+}

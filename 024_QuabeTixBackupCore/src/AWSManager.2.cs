@@ -13,14 +13,11 @@ using Newtonsoft.Json;
 using System.Net.Http;
 using System.Text;
 using System.Net.NetworkInformation;
-using LanvoDor.Auth.Client;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
-using QuabeTix.Backup.Core.Utils.Persisted;
 using System.Collections;
 using System.Xml.Schema;
 using System.Xml;
-using QuabeTix.Backup.Core.Utils.Utility;
 using System.Text.RegularExpressions;
 
 namespace QuabeTix.Backup.Core
@@ -303,7 +300,7 @@ namespace QuabeTix.Backup.Core
                 if (insufSpace)
                 {
 
-                    var started = await _runningActionsValidationsManager.StartAction(runningAction);
+                    var started = await _runningActionsValidationsManager.StartAction(runningAction, RunningActionsCategories.SaveFile);
                     if (!started)
                     {
                         runningAction = string.Empty;
@@ -400,7 +397,7 @@ namespace QuabeTix.Backup.Core
                 trackingAction.Comments = string.IsNullOrEmpty(exmsg) ? null : exmsg;
                 _trackingUtil.TrackEvent(trackingAction, trackingActionMeasurements);
 
-                await _runningActionsValidationsManager.FinishAction(runningAction);
+                await _runningActionsValidationsManager.FinishAction(runningAction, RunningActionsCategories.SaveFile);
             }
         }
         /// <inheritdoc/>

@@ -3,7 +3,6 @@ using Amazon.S3;
 using Amazon.S3.Model;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;
-using LanvoDor.Common.Proxy;
 using LanvoDor.Layer2.Users.Schema.DTO;
 using Microsoft.ApplicationInsights.DataContracts;
 using Newtonsoft.Json;

@@ -4,7 +4,6 @@ using Amazon.S3;
 using Amazon.S3.Model;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;
-using QuabeTix.Backup.Schema.Responses;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;

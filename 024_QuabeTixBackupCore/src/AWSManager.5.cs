@@ -369,7 +369,7 @@ namespace QuabeTix.Backup.Core
                     Credentials ObjJson = JsonConvert.DeserializeObject<Credentials>(objectapigateway.ToString());
 
                     var vvv = _token.AccessToken.Claims[5].Value;
-                    var user = new h<string, string>(ObjJson.licenseId == null ? "" : ObjJson.licenseId, file);
+                    var user = new { licenseId = ObjJson.licenseId == null ? "" : ObjJson.licenseId, file };
                     var content = new StringContent(JsonConvert.SerializeObject(user), System.Text.Encoding.UTF8, "application/json");
                     var response = await client.PostAsync(actionUrl, content);
                     var responseString = await response.Content.ReadAsStringAsync();
@@ -414,7 +414,7 @@ namespace QuabeTix.Backup.Core
                 try
                 {
                     var vvv = _token.AccessToken.Claims[5].Value;
-                    var body = new j<string, string>(fileSize, product);
+                    var body = new { fileSize, product };
                     var content = new StringContent(JsonConvert.SerializeObject(body), System.Text.Encoding.UTF8, "application/json");
                     var test = await client.PostAsync(actionUrl, content);
                     result = await test.Content.ReadAsStringAsync();
@@ -460,7 +460,7 @@ namespace QuabeTix.Backup.Core
                 }
                 try
                 {
-                    var body = new k<Guid, string, string, string, string>(_token.AccessToken.IdentityID, FilePath, _token.AccessToken.AuthorizationHeader, date, size); // size in megabytes
+                    var body = new { _token.AccessToken.IdentityID, FilePath, _token.AccessToken.AuthorizationHeader, date, size }; // size in megabytes
 
 
                     var content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
@@ -521,7 +521,7 @@ namespace QuabeTix.Backup.Core
                     try
                     {
 
-                        var body = new l<Guid, string, string, string>(_token.AccessToken.IdentityID, records, _token.AccessToken.AuthorizationHeader, date);
+                        var body = new { _token.AccessToken.IdentityID, records, _token.AccessToken.AuthorizationHeader, date };
                         var content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
                         var responseString = await (await client.PostAsync(actionUrl, content)).Content.ReadAsStringAsync();
 

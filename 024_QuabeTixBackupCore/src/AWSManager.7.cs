@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Amazon;
 using Amazon.S3;
 using Amazon.S3.Model;
-using QuabeTix.Backup.Core.Interfaces;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;
 using Newtonsoft.Json;

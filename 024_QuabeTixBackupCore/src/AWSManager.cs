@@ -3,6 +3,7 @@ using Amazon.S3.Model;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using QuabeTix.Backup.Core.Utils;
+using QuabeTix.Backup.Core.Models;
 using QuabeTix.Backup.Schema;
 using System;
 using System.Collections.Generic;

@@ -27,7 +27,7 @@ namespace QuabeTix.Backup.Core
         /// </summary>
         Task DeleteAsync<T>(List<Guid> guidsToDelete) where T : BaseEntity;
 
-        Task<List<T>> GetAllAsync<T>(string[] includes) where T : BaseEntity;
+        Task<List<T>> GetAllAsync<T>(string[] includes = null) where T : BaseEntity;
 
         Task<List<T>> GetByIdsAsync<T>(List<Guid> Ids, string[] includes) where T : BaseEntity;
     }

@@ -1,5 +1,4 @@
 using Amazon.S3.Model;
-using LanvoDor.Auth.Client;
 using LanvoDor.Auth.Schema;
 using Microsoft.Extensions.Configuration;
 using QuabeTix.Backup.Schema;

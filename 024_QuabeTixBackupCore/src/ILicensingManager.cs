@@ -1,4 +1,3 @@
-using LanvoDor.Auth.Client;
 using System;
 
 

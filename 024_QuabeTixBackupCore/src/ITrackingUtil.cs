@@ -20,7 +20,7 @@ namespace QuabeTix.Backup.Core
         Task<String> ReadTrackingActionAsync(string trackingName, int period);
 
         void TrackRequest(Stopwatch timer, bool success, DateTime startTime, string endpoint, 
-            string methodName, IDictionary<string, string> Properties);
+            string methodName, IDictionary<string, string> Properties = null);
 
         void TrackTrace(string message, SeverityLevel severityLevel, IDictionary<string, string> Properties);
 

@@ -1,4 +1,3 @@
-using LanvoDor.Common.Proxy;
 using LanvoDor.Layer2.Users.Schema.DTO;
 using QuabeTix.Backup.Core.Utils;
 using Newtonsoft.Json;

@@ -1,18 +1,9 @@
 using QuabeTix.Backup.Core.Interface;
 using QuabeTix.Backup.Schema;
-using LanvoDor.Backup.Schema.Proxy;
-using LanvoDor.Backup.Schema.Telemetry;
-using QuabeTix.Backup.Schema.Core;
-using QuabeTix.Backup.Schema.Core.Cloud;
-using QuabeTix.Backup.Schema.Configuration.Tracking;
-using LanvoDor.Backup.Schema.Telemetry.Models;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using QuabeTix.Data.Core;
-using LanvoDor.Common.Core;
 using Microsoft.Extensions.Configuration;
-using LanvoDor.Common.Proxy.Data;
 
 namespace QuabeTix.Backup.Core
 {

@@ -1,6 +1,6 @@
 using QuabeTix.Backup.Core.Utils;
-using QuabeTix.Backup.Core.Utils.EncyptUtil;
-using QuabeTix.Backup.Core.Utils.SQLUtil;
+using static QuabeTix.Backup.Core.Utils.EncyptUtil;
+using static QuabeTix.Backup.Core.Utils.SQLUtil;
 using QuabeTix.Backup.Schema;
 
 namespace QuabeTix.Backup.Core.Constants

@@ -236,7 +236,7 @@ namespace QuabeTix.Backup.Core.Context
             string val = "";
             try
             {
-                val = LoginManager.EncryptRijndael(valor, _salt);
+                val = CryptoUtility.EncryptRijndael(valor, _salt);
             }
             catch (Exception e)
             {
@@ -253,7 +253,7 @@ namespace QuabeTix.Backup.Core.Context
             string val = "";
             try
             {
-                val = LoginManager.DecryptRijndael(valor, _salt);
+                val = CryptoUtility.DecryptRijndael(valor, _salt);
             }
             catch (Exception e)
             {

@@ -221,7 +221,7 @@ namespace QuabeTix.Backup.Core.Context
         /// <typeparam name="T">Entidad a trabajar</typeparam>
         /// <param name="includes">Inclusiones a realizar</param>
         /// <returns>Entidades de type T</returns>
-        public async Task<List<T>> GetAllAsync<T>(string[] includes) where T : BaseEntity
+        public async Task<List<T>> GetAllAsync<T>(string[] includes = null) where T : BaseEntity
         {
             try
             {

@@ -17,7 +17,9 @@ namespace QuabeTix.Backup.Core.Utils
         {
             get
             {
-                 return System.IO.Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName;
+                 // The program's own folder: under "dotnet program.dll" (and a test host) the
+                 // process's main module is the dotnet launcher, elsewhere.
+                 return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             }
         }
 

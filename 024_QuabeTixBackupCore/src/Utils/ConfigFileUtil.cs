@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using QuabeTix.Backup.Schema;
 
-using LanvoDor.Backup.Schema.Proxy;
 using QuabeTix.DynamicUtils;
 
 namespace QuabeTix.Backup.Core.Utils

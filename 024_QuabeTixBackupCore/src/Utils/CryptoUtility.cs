@@ -496,7 +496,7 @@ namespace QuabeTix.Backup.Core.Utils
             return (base64String.Length % 4 == 0) && Regex.IsMatch(base64String, @"^[a-zA-Z0-9\+/]*={0,3}$", RegexOptions.None);
         }
 
-        public static string DecryptRijndael(string cipherText, string salt)
+        public static string DecryptRijndael(this string cipherText, string salt)
         {
             if (string.IsNullOrEmpty(cipherText))
                 throw new ArgumentNullException("cipherText");

@@ -158,7 +158,7 @@ namespace QuabeTix.Backup.Core.Utils
         /// <param name="message"></param>
         /// <param name="severityLevel"></param>
         /// <param name="Properties"></param>
-        public static void TrackTrace(string message, SeverityLevel severityLevel, IDictionary<string, string> Properties)
+        public static void TrackTrace(string message, SeverityLevel severityLevel = SeverityLevel.Information, IDictionary<string, string> Properties = null)
         {
             TraceTelemetry trace = new TraceTelemetry();
             trace.Message = message;
@@ -567,7 +567,7 @@ namespace QuabeTix.Backup.Core.Utils
         /// <param name="endpoint"></param>
         /// <param name="methodName"></param>
         /// <param name="Properties"></param>
-        public void TrackRequest(Stopwatch timer, bool success, DateTime startTime, string endpoint, string methodName, IDictionary<string, string> Properties)
+        public void TrackRequest(Stopwatch timer, bool success, DateTime startTime, string endpoint, string methodName, IDictionary<string, string> Properties = null)
         {
             RequestTelemetry request = new RequestTelemetry();
             request.Name = methodName;

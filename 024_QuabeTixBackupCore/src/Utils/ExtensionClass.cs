@@ -27,7 +27,7 @@ namespace QuabeTix.Backup.Core.Utils
         /// </summary>
         /// <param name="str">string to remove special characters</param>
         /// <returns>String without special characters</returns>
-        public static string RemoveSpecialCharacters(string str)
+        public static string RemoveSpecialCharacters(this string str)
         {
             return Regex.Replace(str, "[^a-zA-Z0-9_áÁéÉíÍóÓúÚñÑ ]+", "_", RegexOptions.Compiled);
         }
@@ -54,7 +54,7 @@ namespace QuabeTix.Backup.Core.Utils
         /// </summary>
         /// <param name="s">String to convert to compress bytes</param>
         /// <returns>A compressed string</returns>
-        public static string Compress(string s)
+        public static string Compress(this string s)
         {
             string result = string.Empty;
             try

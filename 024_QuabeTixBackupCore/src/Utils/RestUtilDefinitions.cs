@@ -15,12 +15,15 @@ namespace QuabeTix.Backup.Core.Utils
 
     public enum RestMethod
     {
-        GET, PUT, POST, DELETE
+        GET, PUT, POST, DELETE,
+        // The spelling of the callers written for the common library's proxy.
+        Get = GET
     }
 
     public enum Format
     {
-        JSON, XML
+        JSON, XML,
+        Json = JSON
     }
 
     public enum RequestMethods

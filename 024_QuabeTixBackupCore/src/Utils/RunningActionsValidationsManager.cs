@@ -1,5 +1,3 @@
-using LanvoDor.Common.Core;
-using LanvoDor.Common.Proxy.Data;
 using QuabeTix.Backup.Schema;
 using System;
 using System.Collections.Generic;

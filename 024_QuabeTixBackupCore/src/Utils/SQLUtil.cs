@@ -1247,11 +1247,12 @@ namespace QuabeTix.Backup.Core.Utils
 
             private static void build_ErrorDataReceived(object sender, DataReceivedEventArgs e)
             {
-                // Stdout and stderr are both routed here. Any line that is exactly "0" marks the
-                // backup as failed. Other lines, and the null sent at end of stream, are ignored.
-                if (e.Data != null)
+                // Stdout and stderr are both routed here. BackupFE prints one JSON line
+                // {"exitCode":n,"message":…}; any exit code but 1 (done) marks the backup as
+                // failed. Other lines, and the null sent at end of stream, are ignored.
+                if (e.Data != null && e.Data.StartsWith("{"))
                 {
-                    if (e.Data.Equals("0"))
+                    if (Newtonsoft.Json.Linq.JObject.Parse(e.Data).Value<int>("exitCode") != 1)
                     {
                         backupResult = "0";
                     }
@@ -1673,11 +1674,10 @@ namespace QuabeTix.Backup.Core.Utils
                 }
                 finally
                 {
-                    // The name is checked with a lowercase extension, which matches the uppercase
-                    // copy only on a case-insensitive file system such as Windows.
-                    if (File.Exists(tmpDir + @"\MGW10000.dbf"))
+                    // The copy made above is removed under the same name.
+                    if (File.Exists(tmpDir + @"\MGW10000.DBF"))
                     {
-                        File.Delete(tmpDir + @"\MGW10000.dbf");
+                        File.Delete(tmpDir + @"\MGW10000.DBF");
                     }
                 }
             }
@@ -1757,11 +1757,11 @@ namespace QuabeTix.Backup.Core.Utils
 
             private static void build_ErrorDataReceived(object sender, DataReceivedEventArgs e)
             {
-                // Both redirected streams arrive here. A line of exactly "0" sets the failure
-                // flag, and the null end-of-stream marker is skipped.
-                if (e.Data != null)
+                // Both redirected streams arrive here. BackupFE's JSON line with an exit code
+                // other than 1 sets the failure flag, and the null end-of-stream marker is skipped.
+                if (e.Data != null && e.Data.StartsWith("{"))
                 {
-                    if (e.Data.Equals("0"))
+                    if (Newtonsoft.Json.Linq.JObject.Parse(e.Data).Value<int>("exitCode") != 1)
                     {
                         backupResult = "0";
                     }
@@ -2158,11 +2158,10 @@ namespace QuabeTix.Backup.Core.Utils
                 }
                 finally
                 {
-                    // Relies on a case-insensitive file system to match the ".DBF" copy made
-                    // above.
-                    if (File.Exists(tmpDir + @"\MGW10000.dbf"))
+                    // The copy made above is removed under the same name.
+                    if (File.Exists(tmpDir + @"\MGW10000.DBF"))
                     {
-                        File.Delete(tmpDir + @"\MGW10000.dbf");
+                        File.Delete(tmpDir + @"\MGW10000.DBF");
                     }
                 }
             }

@@ -318,7 +318,7 @@ namespace QuabeTix.Backup.Core.Utils
 
           HttpWebResponse httpResponse = (HttpWebResponse)(await request.GetResponseAsync());
           string sampleString = "";
-          if (parameters.output.Type == TypeRequestOutput.STRING)
+          if (parameters.output.Type == TypeRequestOutput.TXT)
           {
             StreamReader reader = new StreamReader(httpResponse.GetResponseStream());
             sampleString = reader.ReadToEnd();

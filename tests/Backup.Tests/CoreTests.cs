@@ -46,6 +46,23 @@ namespace Backup.Tests
         }
 
         [Fact]
+        public async Task StoreSeedsTheGlobalConfigurationAndRemapsItsAlertDayOnUpgrade()
+        {
+            var repository = new Repository();
+            var scheduler = new QuabeTix.Backup.Core.SchedulerManager(new TrackingUtil(), repository);
+            await repository.GetAllAsync<SchedulerDate>();
+            var global = Assert.Single(await scheduler.GetGlobalScheduler());
+            Assert.Equal("0", global.GlobalScheduledBackupsActive);
+
+            // A store written by another version has its alert day (0 to 6) turned into a single bit.
+            global.Version = "1.0.0.0";
+            global.DayEmailAlert = 3;
+            await repository.UpdateAsync(new List<GlobalConfiguration> { global });
+            global = Assert.Single(await scheduler.GetGlobalScheduler());
+            Assert.Equal((8, System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString()), (global.DayEmailAlert, global.Version));
+        }
+
+        [Fact]
         public async Task RunningActionLocksItsNameWithinItsCategory()
         {
             var manager = new RunningActionsValidationsManager(new Repository());

@@ -1368,8 +1368,8 @@ namespace QuabeTix.Backup.Core.Utils
                     // stall the child.
                     build.WaitForExit();
 
-                    // backupResult is static and is set by the output handlers when any output or
-                    // error line is exactly "0". It is reset to "1" before throwing so the next
+                    // backupResult is static and is set to "0" by the output handlers when BackupFE
+                    // reports a failed exit code. It is reset to "1" before throwing so the next
                     // backup does not inherit the failure.
                     if (backupResult.Equals("0"))
                     {

@@ -65,6 +65,7 @@ namespace QuabeTix.Backup.App
             //Conexiones
 
             service.AddTransient<IProductManager, Core.ProductManager>();
+            service.AddTransient<IImportXMLManager, ImportXMLManager>();
             service.AddTransient<IRepository, Repository>();
             service.AddTransient<IBackupManager, BackupManager>();
             service.AddSingleton<IRunningActionsValidationsManager, RunningActionsValidationsManager>();
@@ -93,9 +94,9 @@ namespace QuabeTix.Backup.App
             service.AddSingleton<IBackupLimitWindowsViewModel, BackupLimitWindowsModel>();
             service.AddSingleton<IEmailConfigurationControlViewModel, EmailConfigurationControlViewModel>();
 
-            // Registers the concrete ServiceProvider type under IServiceProvider as a singleton so
-            // it can be injected into consumers.
-            service.AddSingleton<IServiceProvider, ServiceProvider>();
+            // Registers the built provider itself under IServiceProvider as a singleton so it can
+            // be injected into consumers.
+            service.AddSingleton<IServiceProvider>(provider => provider);
 
             // Anything resolved before this line sees a null ServiceProvider.
             ServiceProvider = service.BuildServiceProvider();

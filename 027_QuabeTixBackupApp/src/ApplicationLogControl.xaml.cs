@@ -10,8 +10,6 @@ using QuabeTix.Backup.Core.Utils;
 using System;
 using System.Threading;
 using System.ServiceProcess;
-using QuabeTix.Backup.Schema.Cloud;
-using QuabeTix.Backup.Core.Properties;
 using Telerik.Windows.Data;
 
 namespace QuabeTix.Backup.App

@@ -1,6 +1,5 @@
 using QuabeTix.Backup.App.Interface;
 using QuabeTix.Backup.Core;
-using QuabeTix.Backup.Core.Properties;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;
 using System;

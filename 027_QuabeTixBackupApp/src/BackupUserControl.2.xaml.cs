@@ -25,7 +25,7 @@ namespace QuabeTix.Backup.App
         /// Returns the display schedule and the backups-kept text for a Comercial Premium company.
         /// It also writes both onto the company.
         /// </summary>
-        public (string, string) ComercialScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct, IEnumerable<Company> companies)
+        public (string timeExecute, string backupsLimitNumber) ComercialScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct, IEnumerable<Company> companies)
         {
             TimeSpan timeSpan = new TimeSpan(0, 0, 0, 0);
             List<SchedulerDate> listSQL = new List<SchedulerDate>(), listSQL2 = new List<SchedulerDate>();
@@ -217,7 +217,7 @@ namespace QuabeTix.Backup.App
                         await Application.Current.Dispatcher.BeginInvoke((Delegate)new Action(() =>
                         {
                             DialogParameters dialogParameters = new DialogParameters();
-                            dialogParameters.Content = (object)ex.Message.MessageRepleace();
+                            dialogParameters.Content = (object)ExtensionClass.MessageRepleace(ex.Message);
                             dialogParameters.Theme = (Theme)new Office2016TouchTheme();
                             dialogParameters.Header = (object)"Error";
                             dialogParameters.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;
@@ -254,7 +254,7 @@ namespace QuabeTix.Backup.App
                     await Application.Current.Dispatcher.BeginInvoke((Delegate)new Action(() =>
                     {
                         DialogParameters dialogParameters = new DialogParameters();
-                        dialogParameters.Content = (object)ex.Message.ToString().MessageRepleace();
+                        dialogParameters.Content = (object)ExtensionClass.MessageRepleace(ex.Message.ToString());
                         dialogParameters.Theme = (Theme)new Office2016TouchTheme();
                         dialogParameters.Header = (object)"Error";
                         dialogParameters.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;

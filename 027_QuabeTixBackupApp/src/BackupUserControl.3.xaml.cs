@@ -1,7 +1,6 @@
 using LanvoDor.Auth.Schema;
 using QuabeTix.Backup.App.Interface;
 using QuabeTix.Backup.Core;
-using QuabeTix.Backup.Core.Exceptions;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;
 using Microsoft.Extensions.DependencyInjection;
@@ -374,13 +373,13 @@ namespace QuabeTix.Backup.App
                 {
                     await Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert(new DialogParameters
                     {
-                        Content = messagereturncatch.MessageRepleace(),
+                        Content = ExtensionClass.MessageRepleace(messagereturncatch),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = Resources["IconTemplate"] as DataTemplate,
                         Owner = topWindow ?? Application.Current.MainWindow
                     })));
-                    trackingAction.Comments = messagereturncatch.MessageRepleace();
+                    trackingAction.Comments = ExtensionClass.MessageRepleace(messagereturncatch);
                 }
                 LoaderBehaivor(false, "Estado: Completado", true);
                 stopWatch.Stop();

@@ -1,6 +1,5 @@
 using QuabeTix.Backup.App.Interface;
 using QuabeTix.Backup.Core;
-using QuabeTix.Backup.Core.SchedulerUtils;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;
 using Microsoft.Extensions.DependencyInjection;
@@ -221,7 +220,7 @@ namespace QuabeTix.Backup.App
                 await _trackingUtil.WriteAsync(new Tracking(TrackingType.Error, ex.Message, ex.ToString()));
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert(new DialogParameters()
                 {
-                    Content = ex.Message.ToString().MessageRepleace(),
+                    Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
                     Theme = new Office2016TouchTheme(),
                     Header = "Error",
                     IconTemplate = this.Resources["IconTemplate"] as DataTemplate,
@@ -375,7 +374,7 @@ namespace QuabeTix.Backup.App
             {
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert(new DialogParameters()
                 {
-                    Content = ex.Message.ToString().MessageRepleace(),
+                    Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
                     Theme = new Office2016TouchTheme(),
                     Header = "Error",
                     IconTemplate = this.Resources["IconTemplate"] as DataTemplate,

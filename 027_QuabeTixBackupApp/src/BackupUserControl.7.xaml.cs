@@ -1,6 +1,5 @@
 using QuabeTix.Backup.App.Interface;
 using QuabeTix.Backup.Core;
-using QuabeTix.Backup.Core.AWS;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;
 using Microsoft.ApplicationInsights;
@@ -44,7 +43,7 @@ namespace QuabeTix.Backup.App
                 // The global configuration becomes the single SchedulerDate shared by both the
                 // limit and the scheduler view models through the same collection.
                 GlobalConfiguration globalConfiguration = await _mainWindowViewModel.GetGlobalConfigurations();
-                schedulers.Add(value: globalConfiguration.toSchedulerDate());
+                schedulers.Add(globalConfiguration.toSchedulerDate());
                 string showadd = "Hidden";
                 System.Collections.ObjectModel.ObservableCollection<SchedulerDate> schedulers1 = new System.Collections.ObjectModel.ObservableCollection<SchedulerDate>(schedulers);
 
@@ -125,7 +124,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters rm = new DialogParameters();
-                    rm.Content = ex.Message.ToString().MessageRepleace();
+                    rm.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
                     rm.Theme = new Office2016TouchTheme();
                     rm.Header = "Error";
                     rm.IconTemplate = Resources["IconTemplate"] as DataTemplate;
@@ -180,7 +179,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters rm = new DialogParameters();
-                    rm.Content = ex.Message.ToString().MessageRepleace();
+                    rm.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
                     rm.Theme = new Office2016TouchTheme();
                     rm.Header = "Error";
                     rm.IconTemplate = Resources["IconTemplate"] as DataTemplate;

@@ -289,7 +289,7 @@ namespace QuabeTix.Backup.App
             }
 
             LoaderBehaivor(true, "Cifrando respaldo...");
-            var encrypt = await _backupManager.EncryptInterfaceBackups(interfaceCompany, zippedResults, ResourceOrigin, dateTime, RFC);
+            (string zippedFileName, string EncryptedFilename, string hash) encrypt = await _backupManager.EncryptInterfaceBackups(interfaceCompany, zippedResults, ResourceOrigin, dateTime, RFC);
 
             #region Debugging
             try

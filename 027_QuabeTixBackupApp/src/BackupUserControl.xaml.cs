@@ -9,12 +9,8 @@ namespace QuabeTix.Backup.App
 	using Telerik.Windows.Controls;
 	using System.Windows;
 	using Path = System.IO.Path;
-	using QuabeTix.Backup.Core.Migrate;
-	using QuabeTix.Backup.Core.Logger;
 	using QuabeTix.Backup.Core.Utils;
 	using Microsoft.Extensions.Logging;
-	using ILogger = QuabeTix.Backup.Core.Logger.ILogger;
-	using EventType = QuabeTix.Backup.Schema.EventType;
 	using Company = QuabeTix.Backup.Schema.Company;
 	using Process = System.Diagnostics.Process;
 	using QuabeTix.Backup.App.Interface;
@@ -180,7 +176,7 @@ namespace QuabeTix.Backup.App
 		/// when the company has one. Returns the schedule label and the backup-limit label, and
 		/// also stores both on the company.
 		/// </summary>
-		public (string, string) FacturaScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct)
+		public (string timeExecute, string backupsLimitNumber) FacturaScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct)
 		{
 			List<SchedulerDate> listscheduler = new List<SchedulerDate>();
 			TimeSpan timecero = new TimeSpan(0, 0, 0);
@@ -231,7 +227,7 @@ namespace QuabeTix.Backup.App
 		/// <summary>
 		/// Follows the same matching and labelling rules as FacturaScheduler.
 		/// </summary>
-		public (string, string) AdminPAQScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct)
+		public (string timeExecute, string backupsLimitNumber) AdminPAQScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct)
 		{
 			List<SchedulerDate> listscheduler = new List<SchedulerDate>();
 			TimeSpan timecero = new TimeSpan(0, 0, 0);
@@ -272,7 +268,7 @@ namespace QuabeTix.Backup.App
 		/// Companies with a GUIDDSL match entries by GUID, alias, product and RFC. Companies
 		/// without one match by RFC and alias, with the name standing in for an empty alias.
 		/// </summary>
-		public (string, string) ContabilidadScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct, IEnumerable<Company> companies)
+		public (string timeExecute, string backupsLimitNumber) ContabilidadScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct, IEnumerable<Company> companies)
 		{
 			TimeSpan timecero = new TimeSpan(0, 0, 0);
 			List<SchedulerDate> listschedulerind = new List<SchedulerDate>();
@@ -377,7 +373,7 @@ namespace QuabeTix.Backup.App
 		/// accounting product entry, then the company's own entry. The first source that has a
 		/// schedule wins.
 		/// </summary>
-		public (string, string) NominasScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct, IEnumerable<Company> companies)
+		public (string timeExecute, string backupsLimitNumber) NominasScheduler(Company company, List<SchedulerDate> schedulerDates, string nameproduct, IEnumerable<Company> companies)
 		{
 			
 			TimeSpan timecero = new TimeSpan(0, 0, 0);

@@ -11,7 +11,6 @@ using QuabeTix.Backup.Core;
 using Telerik.Windows.Controls;
 using QuabeTix.Backup.Schema;
 using System.Threading.Tasks;
-using QuabeTix.Backup.Core.CustomException;
 
 namespace QuabeTix.Backup.App
 {
@@ -81,7 +80,7 @@ namespace QuabeTix.Backup.App
                         await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             DialogParameters dialog = new DialogParameters();
-                            dialog.Content = msg.MessageRepleace();
+                            dialog.Content = ExtensionClass.MessageRepleace(msg);
                             dialog.Theme = new Office2016TouchTheme();
                             dialog.Header = "Error";
                             dialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;
@@ -99,7 +98,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters dialog = new DialogParameters();
-                    dialog.Content = ex.Message.ToString().MessageRepleace();
+                    dialog.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
                     dialog.Theme = new Office2016TouchTheme();
                     dialog.Header = "Error";
                     dialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;
@@ -148,7 +147,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters dialog = new DialogParameters();
-                    dialog.Content = ex.Message.ToString().MessageRepleace();
+                    dialog.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
                     dialog.Theme = new Office2016TouchTheme();
                     dialog.Header = "Error";
                     dialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;

@@ -14,10 +14,11 @@ namespace QuabeTix.Backup.App
         private IImportXMLViewModel _importXMLViewModel;
         private IImportXMLManager _importXMLManager;
 
-        public MigrationUserControl(IImportXMLViewModel importXMLViewModel, ITrackingUtil trackingUtil)
+        public MigrationUserControl(IImportXMLViewModel importXMLViewModel, ITrackingUtil trackingUtil, IImportXMLManager importXMLManager)
         {
             this.InitializeComponent();
             _trackingUtil = trackingUtil;
+            _importXMLManager = importXMLManager;
             _importXMLViewModel = importXMLViewModel;
         }
 

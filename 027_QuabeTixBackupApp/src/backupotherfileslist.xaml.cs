@@ -1,7 +1,6 @@
 using QuabeTix.Backup.Core;
 using QuabeTix.Backup.Core.Utils;
 using QuabeTix.Backup.Schema;
-using QuabeTix.Backup.Schema.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -818,7 +817,7 @@ namespace QuabeTix.Backup.App
                 {
                     Telerik.Windows.Controls.DialogParameters dp = new Telerik.Windows.Controls.DialogParameters
                     {
-                        Content = x.Message.ToString().MessageRepleace(),
+                        Content = ExtensionClass.MessageRepleace(x.Message.ToString()),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = Resources["IconTemplate"] as DataTemplate,
@@ -958,7 +957,7 @@ namespace QuabeTix.Backup.App
                 {
                     Telerik.Windows.Controls.DialogParameters dp = new Telerik.Windows.Controls.DialogParameters
                     {
-                        Content = x.Message.ToString().MessageRepleace(),
+                        Content = ExtensionClass.MessageRepleace(x.Message.ToString()),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = Resources["IconTemplate"] as DataTemplate,
@@ -1096,7 +1095,7 @@ namespace QuabeTix.Backup.App
                 {
                     Telerik.Windows.Controls.DialogParameters dp = new Telerik.Windows.Controls.DialogParameters
                     {
-                        Content = x.Message.ToString().MessageRepleace(),
+                        Content = ExtensionClass.MessageRepleace(x.Message.ToString()),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = Resources["IconTemplate"] as DataTemplate,

@@ -1,6 +1,5 @@
 using QuabeTix.Backup.App.Interface;
 using QuabeTix.Backup.Core;
-using QuabeTix.Backup.Core.Services;
 using QuabeTix.Backup.Schema;
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;

@@ -59,7 +59,8 @@ namespace QuabeTix.Backup.App
             service.AddSingleton<ApplicationLogControl>();
             service.AddSingleton<DashboardUserControl>();
             service.AddTransient<ManWindowPretty>();
-            service.AddTransient<InterfaceDetails>();
+            // InterfaceDetails has two one-parameter constructors; the container takes the one its callers use.
+            service.AddTransient(provider => new InterfaceDetails(provider.GetService<IInterfaceViewModel>()));
             service.AddTransient<MigrationUserControl>();
 
             //Conexiones

@@ -28,9 +28,8 @@ namespace QuabeTix.Backup.OtherFilesWindowsService
             serviceCollection.AddTransient<IConfigFileUtil, ConfigFileUtil>();
             serviceCollection.AddSingleton<ITrackingUtil, TrackingUtil>();
 
-            // Registers ServiceProvider as a singleton implementation of IServiceProvider,
-            // separate from the provider built below.
-            serviceCollection.AddSingleton<IServiceProvider, ServiceProvider>();
+            // IServiceProvider resolves to the provider that is asked for it.
+            serviceCollection.AddSingleton<IServiceProvider>(provider => provider);
             // Builds a second provider from the same registrations, so its singletons are separate
             // instances from those the host resolves for BackupService.
             ServiceProvider = serviceCollection.BuildServiceProvider();

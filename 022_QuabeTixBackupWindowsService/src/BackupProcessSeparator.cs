@@ -60,7 +60,7 @@ namespace QuabeTix.Backup.WindowsService
             service.AddSingleton<Core.Utils.IRegistryUtil, Core.Utils.RegistryUtil>();
             service.AddSingleton<IConfigFileUtil, Core.Utils.ConfigFileUtil>();
             service.AddSingleton<ITrackingUtil, Core.Utils.TrackingUtil>();
-            service.AddSingleton<IServiceProvider, ServiceProvider>();
+            service.AddSingleton<IServiceProvider>(provider => provider);
 
             _serviceProvider = service.BuildServiceProvider();
 

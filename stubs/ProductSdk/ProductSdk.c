@@ -1,12 +1,14 @@
 /*
  * Stand-in for the accounting product's native SDK that BackupFE calls (KERNEL32 SetCurrentDirectory,
  * CAC600.dll fRespaldarCarpeta, MGW_SDK.dll fSetNombrePAQ and fError). One library, linked under each
- * of those names by ProductSdk.targets, so the product name it keeps is shared by every entry point.
+ * of those names by ProductSdk.targets (a program's build may copy it under each name instead), so the
+ * product name it keeps lives in the process's environment, shared by every copy.
  */
 #include <dirent.h>
 #include <errno.h>
 #include <libgen.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
 #include <unistd.h>
@@ -16,7 +18,7 @@
 #define ERR_COPY 4
 #define ERR_EXISTS 5
 
-static char productName[256];
+#define PRODUCT_NAME "PRODUCT_SDK_NAME"
 
 int SetCurrentDirectory(const char *directory)
 {
@@ -25,7 +27,7 @@ int SetCurrentDirectory(const char *directory)
 
 int fSetNombrePAQ(const char *name)
 {
-    snprintf(productName, sizeof productName, "%s", name ? name : "");
+    setenv(PRODUCT_NAME, name ? name : "", 1);
     return 0;
 }
 
@@ -95,5 +97,8 @@ void fError(int code, char *message, int length)
     case ERR_EXISTS: text = "El respaldo ya existe en la carpeta destino"; break;
     default: text = "Error desconocido"; break;
     }
-    if (message && length > 0) snprintf(message, (size_t)length, "%s: %s", productName, text);
+    if (message && length > 0) {
+        const char *product = getenv(PRODUCT_NAME);
+        snprintf(message, (size_t)length, "%s: %s", product ? product : "", text);
+    }
 }

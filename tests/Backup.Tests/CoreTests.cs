@@ -42,7 +42,12 @@ namespace Backup.Tests
             await repository.DeleteAsync<SchedulerDate>(new List<Guid> { first.ID, second.ID });
             var left = await repository.GetAllAsync<SchedulerDate>();
             Assert.DoesNotContain(left, x => x.ID == first.ID || x.ID == second.ID);
-            Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, "Data", "backup.db")));
+            string path = Path.Combine(AppContext.BaseDirectory, "Data", "backup.db");
+            Assert.True(File.Exists(path));
+            // The same file holds DiagnoserMessages' notices.
+            using var store = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + path + ";Pooling=False");
+            store.Open();
+            Assert.Equal(2L, new Microsoft.Data.Sqlite.SqliteCommand("select count(*) from sqlite_master where name in ('Messages', 'ProcessMessageTypes')", store).ExecuteScalar());
         }
 
         [Fact]

@@ -47,6 +47,10 @@ namespace QuabeTix.Backup.Core.Context
                 // upgrade runs before the schema check. Any failure is wrapped in a single
                 // exception.
                 Database.EnsureCreated();
+                // The notices DiagnoserMessages shows live in the same file, outside the model:
+                // their tables are made on every start, since EnsureCreated skips an existing file.
+                using (StreamReader schema = new StreamReader(typeof(BackupContext).Assembly.GetManifestResourceStream("QuabeTix.Backup.Core.Context.DiagnoserMessages.sql")))
+                    Database.ExecuteSqlRaw(schema.ReadToEnd());
                 // The salt is set after EnsureCreated. The token converters read _salt only when
                 // token values are saved or loaded, and that happens after the constructor
                 // returns.

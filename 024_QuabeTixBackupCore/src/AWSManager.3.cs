@@ -30,7 +30,7 @@ namespace QuabeTix.Backup.Core
                 var typeLicense = string.Empty;
 
                 var licenceInfoURLEncrypted = SettingsUtil.Configuration["INUBE:UserLicensing"];
-                var decryptedURL = CryptoUtility.DecryptRijndael(string.IsNullOrEmpty(licenceInfoURLEncrypted) ? SettingsUtil.ConfigurationInstall["INUBE:UserLicensing"].Trim() : SettingsUtil.Configuration["INUBE:UserLicensing"].Trim(), "YOUR_DECRYPTION_KEY");
+                var decryptedURL = CryptoUtility.DecryptRijndael(string.IsNullOrEmpty(licenceInfoURLEncrypted) ? SettingsUtil.ConfigurationInstall["INUBE:UserLicensing"].Trim() : SettingsUtil.Configuration["INUBE:UserLicensing"].Trim(), "YOUR-DECRYPTION-KEY");
 
                 string json = ServiceHelper.CallRestService(Format.Json,
                     RestMethod.GET,

@@ -15,8 +15,8 @@ namespace QuabeTix.Backup.Core
 {
     /// <summary>
     /// Imports a migrated XML file into the local store: the file holds a list of one of the
-    /// store's records in their data contract form (for example ArrayOfSchedulerDate), and the
-    /// records are added as they are read.
+    /// store's data contract records in that contract's form (for example
+    /// ArrayOfBitacoraScheduler), and the records are added as they are read.
     /// </summary>
     public class ImportXMLManager : IImportXMLManager
     {
@@ -35,7 +35,7 @@ namespace QuabeTix.Backup.Core
                 using (XmlReader reader = XmlReader.Create(streamFile))
                 {
                     reader.MoveToContent();
-                    foreach (IEntityType entityType in context.Model.GetEntityTypes())
+                    foreach (IEntityType entityType in context.Model.GetEntityTypes().Where(e => e.ClrType.IsDefined(typeof(DataContractAttribute), false)))
                     {
                         DataContractSerializer serializer = new DataContractSerializer(typeof(List<>).MakeGenericType(entityType.ClrType));
                         if (serializer.IsStartObject(reader))

@@ -40,16 +40,6 @@ namespace QuabeTix.Backup.Core
             _licensingManager = licensingManager;
         }
 
-        public static string EncryptRijndael(string text, string salt)
-        {
-            return CryptoUtility.EncryptRijndael(text, salt);
-        }
-
-        public static string DecryptRijndael(string cipherText, string salt)
-        {
-            return CryptoUtility.DecryptRijndael(cipherText, salt);
-        }
-
         public string GetUsername()
         {
             return GetClaim("name") ?? GetClaim("emails") ?? GetClaim("email") ?? NOT_AUTHENTICATED;

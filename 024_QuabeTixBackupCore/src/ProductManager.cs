@@ -58,7 +58,7 @@ namespace QuabeTix.Backup.Core
                 installed.ApplicationServerIP = _configFileUtil.GetValueByKey(File.ReadAllText(applicationServerPath), ConfigurationFileType.CONFIG, product.SACI_ENDPOINT);
             }
 
-            var (validVersion, _) = ExtensionClass.ValidateMajorVersion(product);
+            var (validVersion, _) = ExtensionClass.ValidateMajorVersion(product, _registryUtil);
 
             ISQLUtil sqlUtil = product.SQLUtil;
             List<Company> companies = await sqlUtil.GetEmpresasAsync(installed.ID, installed.Server, installed.Instance, installed.User, installed.Password);

@@ -30,7 +30,7 @@ namespace QuabeTix.Backup.Core.Context
                 // written during this call.
                 List<Product> existingProducts = await this.GetAllAsync<Product>(includes);
 
-                products.ToList().ForEach(async product =>
+                await products.ForEachAsync(async product =>
                 {
                     // Products are matched by ID. Only products absent from the snapshot are
                     // inserted as a whole.
@@ -75,7 +75,7 @@ namespace QuabeTix.Backup.Core.Context
                     {
                         // For a product that already exists, only its companies are considered,
                         // and only when the incoming list is non-empty.
-                        product.Companies.ForEach(async company =>
+                        await product.Companies.ForEachAsync(async company =>
                         {
                             // The lookup always finds the product, because this branch runs only
                             // when the ID is in the snapshot. Companies are matched by Name, not

@@ -306,10 +306,10 @@ namespace QuabeTix.Backup.Core.Utils
         /// </summary>
         /// <param name="productConstant"> Product constant with information </param>
         /// <returns> a tuple with the validation result and the major version get </returns>
-        public static (bool, int) ValidateMajorVersion(IProductContants productConstant)
+        public static (bool, int) ValidateMajorVersion(IProductContants productConstant, IRegistryUtil registryUtil = null)
         {
             bool validMajorVersion = true;
-            RegistryUtil registryUtil = new RegistryUtil();
+            registryUtil = registryUtil ?? new RegistryUtil();
 
             int major;
 

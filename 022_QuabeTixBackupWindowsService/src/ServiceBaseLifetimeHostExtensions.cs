@@ -8,7 +8,7 @@ namespace Microsoft.Extensions.Hosting
     /// that starts and stops the host with the service). Both services use it; the other-files
     /// service compiles this same file.
     /// </summary>
-    public static class ServiceBaseLifetimeHostExtensions
+    internal static class ServiceBaseLifetimeHostExtensions
     {
         public static Task RunAsServiceAsync(this IHostBuilder hostBuilder, CancellationToken cancellationToken = default)
         {

@@ -3,7 +3,7 @@ namespace LanvoDor.Layer2.Users.Schema
     /// <summary>
     /// Excepción de no tiene permisos.
     /// </summary>
-    public class InvalidPermissionException : Common.ManageException.BaseException
+    public class InvalidPermissionException : BaseException
     {
         /// <summary>
         /// Same 401 as InvalidCredentialsException.

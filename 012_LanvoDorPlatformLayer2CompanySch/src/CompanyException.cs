@@ -16,11 +16,11 @@ namespace LanvoDor.Platform.Layer2.Company.Schema
         public const int NOPERMISSIONS_CODE = 550;
         public const int INVALIDPARAMS_CODE = 400;
         #endregion ErrorCodes
-        public CompanyException() : base(UNHANDLED_EXCEPTION_CODE, "Companies", "Error no controlado al ejecutar la acción")
+        public CompanyException() : base("Companies", "Error no controlado al ejecutar la acción", UNHANDLED_EXCEPTION_CODE)
         {
 
         }
-        public CompanyException(int errorcode, string code, string message) : base(errorcode, code, message)
+        public CompanyException(int errorcode, string code, string message) : base(code, message, errorcode)
         {
 
         }

@@ -27,7 +27,7 @@ namespace LanvoDor.Platform.Layer2.Company.Schema
         public const int DISABLEERRORCODE = 409;
         public const int ENABLEERRORCODE = 410;
         #endregion ErrorCodes
-        public InstanceException() : base(UNHANDLED_EXCEPTION_CODE, "Instance", "Error no controlado al ejecutar la acción") { }
+        public InstanceException() : base("Instance", "Error no controlado al ejecutar la acción", UNHANDLED_EXCEPTION_CODE) { }
         public InstanceException(string code, string message) : base(code, message) { }
         public InstanceException(string code, string message, Exception innerException) : base(code, message, innerException) { }
         public InstanceException(int errorcode, string code, string message, Exception innerException) : base(errorcode, code, message, innerException) { }

@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
 using LanvoDor.Common.Proxy;
+using CallRestException = QuabeTix.Backup.Core.Utils.CallRestException;
+using Format = QuabeTix.Backup.Core.Utils.Format;
+using RestMethod = QuabeTix.Backup.Core.Utils.RestMethod;
 
 namespace Platform.Tests
 {
@@ -24,13 +27,13 @@ namespace Platform.Tests
         public void AFailedCallThrowsWhatTheServiceSaid()
         {
             using var server = new LocalServer(r => r.Path == "/json"
-                ? (500, "{\"Message\":\"No existe\",\"ErrorCode\":12,\"TransactionID\":\"t1\"}")
+                ? (500, "{\"Message\":\"No existe\",\"TransactionID\":\"t1\",\"ServiceException\":\"{\\\"ErrorCode\\\":12}\"}")
                 : (404, "no encontrado"));
 
             var ex = Assert.Throws<CallRestException>(() => ServiceHelper.CallRestServiceTransactions(Format.JSON, RestMethod.GET, "", new Uri(server.Url + "json"), Guid.Empty, null));
             var plain = Assert.Throws<CallRestException>(() => ServiceHelper.CallRestService(Format.Json, RestMethod.Get, "", new Uri(server.Url + "plain")));
 
-            Assert.Equal((12, "t1"), (ex.ErrorCode, ex.TransactionID));
+            Assert.Equal((12, "t1"), (ex.ServiceExceptionDetail.ErrorCode, ex.TransactionID));
             Assert.Contains("No existe", ex.Message);
             Assert.Equal("no encontrado", plain.Message);
             Assert.All(server.Requests, r => Assert.Equal("GET", r.Method));

@@ -6,6 +6,8 @@ namespace LanvoDor.Common.ManageException
 {
     /// <summary>
     /// Builds the default exception of type TException for the failing method and throws it.
+    /// BaseException is the core's (QuabeTix.Backup.Core.Utils), whose getDefault overloads with an
+    /// error code build a plain BaseException: the code is set on TException's own default instead.
     /// </summary>
     public static class ManagerException
     {
@@ -14,7 +16,7 @@ namespace LanvoDor.Common.ManageException
         public static void Throw<TException>(MethodBase method, string message, int errorCode = 0, string detail = null)
             where TException : BaseException, new()
         {
-            throw WithDetail(new TException().getDefault(method, message, errorCode), detail);
+            throw WithDetail(WithCode(new TException().getDefault(method, message), errorCode), detail);
         }
 
         /// <summary>
@@ -40,7 +42,13 @@ namespace LanvoDor.Common.ManageException
         public static void Throw<TInner, TException>(MethodBase method, TInner innerException, int errorCode, string detail = null)
             where TInner : Exception where TException : BaseException, new()
         {
-            throw WithDetail(new TException().getDefault(errorCode, method, innerException), detail);
+            throw WithDetail(WithCode(new TException().getDefault(method, innerException), errorCode), detail);
+        }
+
+        private static BaseException WithCode(BaseException exception, int errorCode)
+        {
+            exception.ErrorCode = errorCode;
+            return exception;
         }
 
         private static BaseException WithDetail(BaseException exception, string detail)

@@ -142,7 +142,7 @@ namespace QuabeTix.Backup.App
                 String Fecha = missche.Date.ToString();
 
                 // A null MultipleFiles is shown as unchecked (false).
-                FileList.Add(new Schema.MyFiles { Archivo = missche.PathFile, MD5 = ExtensionClass.CalculateMD5(missche.PathFile), CountFilesInside = missche.CountFilesInside, Fecha = Fecha, Respaldado = missche.Respaldo, Actualizar = scheduler, Eliminar = eliminar, MultipleFiles = missche.MultipleFiles ?? false });
+                FileList.Add(new Schema.MyFiles { Archivo = missche.PathFile, MD5 = missche.PathFile.CalculateMD5(), CountFilesInside = missche.CountFilesInside, Fecha = Fecha, Respaldado = missche.Respaldo, Actualizar = scheduler, Eliminar = eliminar, MultipleFiles = missche.MultipleFiles ?? false });
             }
             return FileList;
         }
@@ -472,8 +472,8 @@ namespace QuabeTix.Backup.App
 
                             // The row goes into both the view model list and the local list so it
                             // shows whichever list the grid is bound to.
-                            _backupOtherFilesControlViewModel.Myfiles.Add(new Schema.MyFiles { Archivo = filename, MD5 = ExtensionClass.CalculateMD5(filename), Fecha = "0", Respaldado = "No", Actualizar = value1, Eliminar = value2 });
-                            FileList.Add(new Schema.MyFiles { Archivo = filename, MD5 = ExtensionClass.CalculateMD5(filename), Fecha = "0", Respaldado = "No", Actualizar = value1, Eliminar = value2 });
+                            _backupOtherFilesControlViewModel.Myfiles.Add(new Schema.MyFiles { Archivo = filename, MD5 = filename.CalculateMD5(), Fecha = "0", Respaldado = "No", Actualizar = value1, Eliminar = value2 });
+                            FileList.Add(new Schema.MyFiles { Archivo = filename, MD5 = filename.CalculateMD5(), Fecha = "0", Respaldado = "No", Actualizar = value1, Eliminar = value2 });
                         }
                         else if (resultqueryexistfile != null && resultqueryexistfile.ToList().Count() > 0)
                         {
@@ -489,7 +489,7 @@ namespace QuabeTix.Backup.App
                             {
                                 Fecha = DateTime.Parse(resultqueryexistfile[0].Date.ToString()).ToString();
                             }
-                            FileList.Add(new Schema.MyFiles { Archivo = filename, MD5 = ExtensionClass.CalculateMD5(filename), Fecha = Fecha.ToString(), Respaldado = resultqueryexistfile[0].Respaldo, Actualizar = value1, Eliminar = value2 });
+                            FileList.Add(new Schema.MyFiles { Archivo = filename, MD5 = filename.CalculateMD5(), Fecha = Fecha.ToString(), Respaldado = resultqueryexistfile[0].Respaldo, Actualizar = value1, Eliminar = value2 });
                         }
                     }
 

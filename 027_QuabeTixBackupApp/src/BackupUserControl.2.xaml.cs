@@ -217,7 +217,7 @@ namespace QuabeTix.Backup.App
                         await Application.Current.Dispatcher.BeginInvoke((Delegate)new Action(() =>
                         {
                             DialogParameters dialogParameters = new DialogParameters();
-                            dialogParameters.Content = (object)ExtensionClass.MessageRepleace(ex.Message);
+                            dialogParameters.Content = (object)ex.Message.MessageRepleace();
                             dialogParameters.Theme = (Theme)new Office2016TouchTheme();
                             dialogParameters.Header = (object)"Error";
                             dialogParameters.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;
@@ -254,7 +254,7 @@ namespace QuabeTix.Backup.App
                     await Application.Current.Dispatcher.BeginInvoke((Delegate)new Action(() =>
                     {
                         DialogParameters dialogParameters = new DialogParameters();
-                        dialogParameters.Content = (object)ExtensionClass.MessageRepleace(ex.Message.ToString());
+                        dialogParameters.Content = (object)ex.Message.ToString().MessageRepleace();
                         dialogParameters.Theme = (Theme)new Office2016TouchTheme();
                         dialogParameters.Header = (object)"Error";
                         dialogParameters.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;

@@ -373,13 +373,13 @@ namespace QuabeTix.Backup.App
                 {
                     await Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert(new DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(messagereturncatch),
+                        Content = messagereturncatch.MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = Resources["IconTemplate"] as DataTemplate,
                         Owner = topWindow ?? Application.Current.MainWindow
                     })));
-                    trackingAction.Comments = ExtensionClass.MessageRepleace(messagereturncatch);
+                    trackingAction.Comments = messagereturncatch.MessageRepleace();
                 }
                 LoaderBehaivor(false, "Estado: Completado", true);
                 stopWatch.Stop();

@@ -220,7 +220,7 @@ namespace QuabeTix.Backup.App
                 await _trackingUtil.WriteAsync(new Tracking(TrackingType.Error, ex.Message, ex.ToString()));
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert(new DialogParameters()
                 {
-                    Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
+                    Content = ex.Message.ToString().MessageRepleace(),
                     Theme = new Office2016TouchTheme(),
                     Header = "Error",
                     IconTemplate = this.Resources["IconTemplate"] as DataTemplate,
@@ -374,7 +374,7 @@ namespace QuabeTix.Backup.App
             {
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert(new DialogParameters()
                 {
-                    Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
+                    Content = ex.Message.ToString().MessageRepleace(),
                     Theme = new Office2016TouchTheme(),
                     Header = "Error",
                     IconTemplate = this.Resources["IconTemplate"] as DataTemplate,

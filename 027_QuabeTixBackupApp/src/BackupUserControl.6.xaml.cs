@@ -89,7 +89,7 @@ namespace QuabeTix.Backup.App
                 {
                     DialogParameters d = new DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
+                        Content = ex.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = this.Resources["IconTemplate"] as DataTemplate,
@@ -236,7 +236,7 @@ namespace QuabeTix.Backup.App
                 {
                     DialogParameters d = new DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
+                        Content = ex.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = this.Resources["IconTemplate"] as DataTemplate,
@@ -383,7 +383,7 @@ namespace QuabeTix.Backup.App
                 {
                     DialogParameters d = new DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
+                        Content = ex.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = this.Resources["IconTemplate"] as DataTemplate,

@@ -124,7 +124,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters rm = new DialogParameters();
-                    rm.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
+                    rm.Content = ex.Message.ToString().MessageRepleace();
                     rm.Theme = new Office2016TouchTheme();
                     rm.Header = "Error";
                     rm.IconTemplate = Resources["IconTemplate"] as DataTemplate;
@@ -179,7 +179,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters rm = new DialogParameters();
-                    rm.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
+                    rm.Content = ex.Message.ToString().MessageRepleace();
                     rm.Theme = new Office2016TouchTheme();
                     rm.Header = "Error";
                     rm.IconTemplate = Resources["IconTemplate"] as DataTemplate;

@@ -170,7 +170,7 @@ namespace QuabeTix.Backup.App
                 {
                     DialogParameters alert = new DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(errr.Message.ToString()),
+                        Content = errr.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = this.Resources["IconTemplate"] as DataTemplate,
@@ -214,7 +214,7 @@ namespace QuabeTix.Backup.App
                 {
                     DialogParameters alert = new DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
+                        Content = ex.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = this.Resources["IconTemplate"] as DataTemplate,
@@ -301,7 +301,7 @@ namespace QuabeTix.Backup.App
                 {
                     DialogParameters alert = new DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
+                        Content = ex.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = this.Resources["IconTemplate"] as DataTemplate,
@@ -472,7 +472,7 @@ namespace QuabeTix.Backup.App
                 {
                     DialogParameters alert = new DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(ex.Message.ToString()),
+                        Content = ex.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = this.Resources["IconTemplate"] as DataTemplate,
@@ -494,7 +494,7 @@ namespace QuabeTix.Backup.App
                 // decompressed and then read as JSON into CompanyDetails.
                 string tagObj = (e.Source as TextBlock).Tag.ToString();
 
-                string decompress = ExtensionClass.Decompress(tagObj);
+                string decompress = tagObj.Decompress();
 
                 // The deserialized details are copied into a new CompaniesDetailsViewModel, one
                 // list per product type, for the details window.

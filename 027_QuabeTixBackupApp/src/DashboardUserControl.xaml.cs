@@ -80,7 +80,7 @@ namespace QuabeTix.Backup.App
                         await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             DialogParameters dialog = new DialogParameters();
-                            dialog.Content = ExtensionClass.MessageRepleace(msg);
+                            dialog.Content = msg.MessageRepleace();
                             dialog.Theme = new Office2016TouchTheme();
                             dialog.Header = "Error";
                             dialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;
@@ -98,7 +98,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters dialog = new DialogParameters();
-                    dialog.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
+                    dialog.Content = ex.Message.ToString().MessageRepleace();
                     dialog.Theme = new Office2016TouchTheme();
                     dialog.Header = "Error";
                     dialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;
@@ -147,7 +147,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters dialog = new DialogParameters();
-                    dialog.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
+                    dialog.Content = ex.Message.ToString().MessageRepleace();
                     dialog.Theme = new Office2016TouchTheme();
                     dialog.Header = "Error";
                     dialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;

@@ -221,7 +221,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters errorDialog = new DialogParameters();
-                    errorDialog.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
+                    errorDialog.Content = ex.Message.ToString().MessageRepleace();
                     errorDialog.Theme = new Telerik.Windows.Controls.Office2016TouchTheme();
                     errorDialog.Header = "Error";
                     errorDialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;
@@ -263,7 +263,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters errorDialog = new DialogParameters();
-                    errorDialog.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
+                    errorDialog.Content = ex.Message.ToString().MessageRepleace();
                     errorDialog.Theme = new Telerik.Windows.Controls.Office2016TouchTheme();
                     errorDialog.Header = "Error";
                     errorDialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;
@@ -290,7 +290,7 @@ namespace QuabeTix.Backup.App
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     DialogParameters errorDialog = new DialogParameters();
-                    errorDialog.Content = ExtensionClass.MessageRepleace(ex.Message.ToString());
+                    errorDialog.Content = ex.Message.ToString().MessageRepleace();
                     errorDialog.Theme = new Telerik.Windows.Controls.Office2016TouchTheme();
                     errorDialog.Header = "Error";
                     errorDialog.IconTemplate = this.Resources["IconTemplate"] as DataTemplate;

@@ -52,7 +52,7 @@ namespace QuabeTix.Backup.App
 				
 				// Starting the service runs on a worker thread so the UI stays responsive; the
 				// status is re-read afterwards to update buttons and text.
-				await Task.Run(() => { ExtensionClass.StartService("ServRespaldosNubeCal"); });
+				await Task.Run(() => { "ServRespaldosNubeCal".StartService(); });
 				LoaderBehaivor(false, "Terminado");
 				await Status_service();
 			}
@@ -72,7 +72,7 @@ namespace QuabeTix.Backup.App
 			{
 				LoaderBehaivor(true, "En proceso...");
 
-				await Task.Run(() => { ExtensionClass.StopService("ServRespaldosNubeCal"); });
+				await Task.Run(() => { "ServRespaldosNubeCal".StopService(); });
 				LoaderBehaivor(false, "Terminado");
 				await Status_service();
 			}
@@ -97,7 +97,7 @@ namespace QuabeTix.Backup.App
 				// Button states and colours depend on the exact Spanish strings returned for the
 				// service state; any other text leaves both buttons enabled and the next run
 				// empty.
-				StatusServ.Text = ExtensionClass.StatusService("ServRespaldosNubeCal");
+				StatusServ.Text = "ServRespaldosNubeCal".StatusService();
 				BtnStop.IsEnabled = true;
 				BtnStart.IsEnabled = true;
 				StatusServ.Foreground = Brushes.Black;

@@ -817,7 +817,7 @@ namespace QuabeTix.Backup.App
                 {
                     Telerik.Windows.Controls.DialogParameters dp = new Telerik.Windows.Controls.DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(x.Message.ToString()),
+                        Content = x.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = Resources["IconTemplate"] as DataTemplate,
@@ -957,7 +957,7 @@ namespace QuabeTix.Backup.App
                 {
                     Telerik.Windows.Controls.DialogParameters dp = new Telerik.Windows.Controls.DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(x.Message.ToString()),
+                        Content = x.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = Resources["IconTemplate"] as DataTemplate,
@@ -1095,7 +1095,7 @@ namespace QuabeTix.Backup.App
                 {
                     Telerik.Windows.Controls.DialogParameters dp = new Telerik.Windows.Controls.DialogParameters
                     {
-                        Content = ExtensionClass.MessageRepleace(x.Message.ToString()),
+                        Content = x.Message.ToString().MessageRepleace(),
                         Theme = new Office2016TouchTheme(),
                         Header = "Error",
                         IconTemplate = Resources["IconTemplate"] as DataTemplate,

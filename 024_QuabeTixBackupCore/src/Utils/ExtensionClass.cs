@@ -83,7 +83,7 @@ namespace QuabeTix.Backup.Core.Utils
         /// </summary>
         /// <param name="s">String compressed</param>
         /// <returns>String decompressed</returns>
-        public static string Decompress(string s)
+        public static string Decompress(this string s)
         {
             string result = string.Empty;
             try
@@ -143,7 +143,7 @@ namespace QuabeTix.Backup.Core.Utils
             return majorVersion;
         }
 
-        public static string CalculateMD5(string filename)
+        public static string CalculateMD5(this string filename)
         {
             try
             {
@@ -461,7 +461,7 @@ namespace QuabeTix.Backup.Core.Utils
             return isAdmin;
         }
 
-        public static void StartService(string serviceName)
+        public static void StartService(this string serviceName)
         {
             try
             {
@@ -473,7 +473,7 @@ namespace QuabeTix.Backup.Core.Utils
             catch (Exception exception) { }
         }
 
-        public static void StopService(string serviceName)
+        public static void StopService(this string serviceName)
         {
             try
             {
@@ -486,7 +486,7 @@ namespace QuabeTix.Backup.Core.Utils
 
         }
 
-        public static string StatusService(string serviceName)
+        public static string StatusService(this string serviceName)
         {
             var status = "";
             ServiceController service = new ServiceController(serviceName);
@@ -587,7 +587,7 @@ namespace QuabeTix.Backup.Core.Utils
                 return "";
         }
 
-        public static string MessageRepleace(string str)
+        public static string MessageRepleace(this string str)
         {
             return str.Replace("One or more errors occurred.", "Uno o más errores ocurrieron.")
                         .Replace("Unable to read data from the transport connection", "No se pueden transportar los datos por la conexión")

@@ -164,7 +164,7 @@ namespace QuabeTix.Backup.App.ViewModel
                 myfileslist.Add(new MyFiles()
                 {
                     Archivo = missche.PathFile,
-                    MD5 = ExtensionClass.CalculateMD5(missche.PathFile),
+                    MD5 = missche.PathFile.CalculateMD5(),
                     MultipleFiles = missche.MultipleFiles ?? false,
                     CountFilesInside = missche.CountFilesInside,
                     Fecha = updatedDate,

@@ -183,7 +183,7 @@ namespace LanvoDor.Diagnostic.Tracking.Client
             TraceEventType traceEvent = (TraceEventType)logEntry.Log.Severity;
             // Providers receive only code, title, message, extended object, transaction key and
             // severity; the rest of the entry is not forwarded.
-            Log(logEntryField.Log.Code, logEntryField.Title, logEntry.Log.ExtendLog.Message, logEntry.Log.ExtendLog.ExtendedObject, transactionKeyfield.ToString(), traceEvent);
+            Log(logEntryField.Log.Code, logEntryField.Log.Title, logEntry.Log.ExtendLog.Message, logEntry.Log.ExtendLog.ExtendedObject, transactionKeyfield.ToString(), traceEvent);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace LanvoDor.Diagnostic.Tracking.Client
                 logEntryField.Log.HostName = hostNameField;
                 logEntryField.Log.SessionGuid = sessionGuidField;
             }
-            Log(logEntryField.Log.Code, logEntryField.Title, logEntryField.Log.ExtendLog.Message, logEntryField.Log.ExtendLog.ExtendedObject, transactionKeyfield.ToString(), traceEvent);
+            Log(logEntryField.Log.Code, logEntryField.Log.Title, logEntryField.Log.ExtendLog.Message, logEntryField.Log.ExtendLog.ExtendedObject, transactionKeyfield.ToString(), traceEvent);
         }
 
         public void Verbose(string code, string title, string message, string extendedObject = "")
@@ -298,7 +298,7 @@ namespace LanvoDor.Diagnostic.Tracking.Client
                 logEntryField.Log.HostName = hostNameField;
                 logEntryField.Log.SessionGuid = sessionGuidField;
             }
-            Log(logEntryField.Log.Code, logEntryField.Title, logEntryField.Log.ExtendLog.Message, logEntryField.Log.ExtendLog.ExtendedObject, transactionKeyfield.ToString(), traceEvent);
+            Log(logEntryField.Log.Code, logEntryField.Log.Title, logEntryField.Log.ExtendLog.Message, logEntryField.Log.ExtendLog.ExtendedObject, transactionKeyfield.ToString(), traceEvent);
         }
 
         /// <summary>

@@ -101,17 +101,9 @@ namespace QuabeTix.Backup.Core
             return databases;
         }
 
-        public async Task<List<SchedulerDate>> GetSchedulers()
+        public Task<List<SchedulerDate>> GetSchedulers()
         {
-            try
-            {
-                return await _repository.GetAllAsync<SchedulerDate>(null);
-            }
-            catch (Exception e)
-            {
-                _trackingUtil.TrackException(e);
-                throw new Exception("Ocurrió un problema al obtener información del calendarizador", e);
-            }
+            return ReadStoredAsync<SchedulerDate>("Ocurrió un problema al obtener información del calendarizador");
         }
 
         /// <summary>
@@ -119,54 +111,38 @@ namespace QuabeTix.Backup.Core
         /// </summary>
         public async Task<List<BitacoraScheduler>> GetBitacora(bool inclideDeleted = false)
         {
-            try
-            {
-                List<BitacoraScheduler> bitacora = await _repository.GetAllAsync<BitacoraScheduler>(null);
-                return inclideDeleted ? bitacora : bitacora.Where(b => b.Comment == null || !b.Comment.Contains("--borrado--")).ToList();
-            }
-            catch (Exception e)
-            {
-                _trackingUtil.TrackException(e);
-                throw new Exception("Ocurrió un problema al obtener la bitácora", e);
-            }
+            List<BitacoraScheduler> bitacora = await ReadStoredAsync<BitacoraScheduler>("Ocurrió un problema al obtener la bitácora");
+            return inclideDeleted ? bitacora : bitacora.Where(b => b.Comment == null || !b.Comment.Contains("--borrado--")).ToList();
         }
 
-        public async Task<List<BitacoraSchedulerOtherFiles>> GetBitacoraOF()
+        public Task<List<BitacoraSchedulerOtherFiles>> GetBitacoraOF()
+        {
+            return ReadStoredAsync<BitacoraSchedulerOtherFiles>("Ocurrió un problema al obtener la bitácora");
+        }
+
+        public Task<List<SchedulerExecute>> GetSchedulerExecutes()
+        {
+            return ReadStoredAsync<SchedulerExecute>("Ocurrió un problema al obtener información del calendarizador");
+        }
+
+        public Task<List<MyFilesScheduler>> GetMyFilesSchedulers()
+        {
+            return ReadStoredAsync<MyFilesScheduler>("Ocurrió un problema al obtener información del calendarizador");
+        }
+
+        /// <summary>
+        /// All stored rows of one table; a failure is tracked and reported with the given text.
+        /// </summary>
+        private async Task<List<T>> ReadStoredAsync<T>(string error) where T : BaseEntity
         {
             try
             {
-                return await _repository.GetAllAsync<BitacoraSchedulerOtherFiles>(null);
+                return await _repository.GetAllAsync<T>(null);
             }
             catch (Exception e)
             {
                 _trackingUtil.TrackException(e);
-                throw new Exception("Ocurrió un problema al obtener la bitácora", e);
-            }
-        }
-
-        public async Task<List<SchedulerExecute>> GetSchedulerExecutes()
-        {
-            try
-            {
-                return await _repository.GetAllAsync<SchedulerExecute>(null);
-            }
-            catch (Exception e)
-            {
-                _trackingUtil.TrackException(e);
-                throw new Exception("Ocurrió un problema al obtener información del calendarizador", e);
-            }
-        }
-
-        public async Task<List<MyFilesScheduler>> GetMyFilesSchedulers()
-        {
-            try
-            {
-                return await _repository.GetAllAsync<MyFilesScheduler>(null);
-            }
-            catch (Exception e)
-            {
-                _trackingUtil.TrackException(e);
-                throw new Exception("Ocurrió un problema al obtener información del calendarizador", e);
+                throw new Exception(error, e);
             }
         }
 

@@ -39,6 +39,7 @@ namespace QuabeTix.Backup.Core.Context
 
         
         private string _salt;
+        private static bool _noticeTablesChecked;
         public BackupContext()
         {
             try
@@ -46,11 +47,16 @@ namespace QuabeTix.Backup.Core.Context
                 // EnsureCreated calls OnConfiguring, so the path is resolved and any version
                 // upgrade runs before the schema check. Any failure is wrapped in a single
                 // exception.
-                Database.EnsureCreated();
+                bool created = Database.EnsureCreated();
                 // The notices DiagnoserMessages shows live in the same file, outside the model:
-                // their tables are made on every start, since EnsureCreated skips an existing file.
-                using (StreamReader schema = new StreamReader(typeof(BackupContext).Assembly.GetManifestResourceStream("QuabeTix.Backup.Core.Context.DiagnoserMessages.sql")))
-                    Database.ExecuteSqlRaw(schema.ReadToEnd());
+                // their tables are made with a new file, and checked once a process in an existing
+                // one, which EnsureCreated leaves as it is.
+                if (created || !_noticeTablesChecked)
+                {
+                    using (StreamReader schema = new StreamReader(typeof(BackupContext).Assembly.GetManifestResourceStream("QuabeTix.Backup.Core.Context.DiagnoserMessages.sql")))
+                        Database.ExecuteSqlRaw(schema.ReadToEnd());
+                    _noticeTablesChecked = true;
+                }
                 // The salt is set after EnsureCreated. The token converters read _salt only when
                 // token values are saved or loaded, and that happens after the constructor
                 // returns.

@@ -76,27 +76,42 @@ namespace QuabeTix.Backup.Core
         public async Task<List<DBGeneral>> GetDatabasesgenerales(List<Product> products)
         {
             List<DBGeneral> databases = new List<DBGeneral>();
+            // A database that can't be read is tracked and left out; the others are still returned.
             foreach (Product product in products ?? new List<Product>())
             {
-                switch (product.ID.ToString().ToUpper())
+                try
                 {
-                    case ProductsID.ContabilidadID:
-                        databases.Add(await SQLUtil.GetDBGeneral_GeneralesSQL(product.Server, product.Instance, product.User, product.Password, "GeneralesSQL"));
-                        break;
-                    case ProductsID.NominasID:
-                        databases.Add(await SQLUtil.GetDBGeneral_nomGenerales(product.Server, product.Instance, product.User, product.Password, "nomGenerales"));
-                        break;
-                    case ProductsID.ComercialID:
-                        databases.Add(await SQLUtil.GetDBGeneral_Comercial(product.Server, product.Instance, product.User, product.Password, "CompacWAdmin", "RepositorioAdminPAQ"));
-                        break;
+                    switch (product.ID.ToString().ToUpper())
+                    {
+                        case ProductsID.ContabilidadID:
+                            databases.Add(await SQLUtil.GetDBGeneral_GeneralesSQL(product.Server, product.Instance, product.User, product.Password, "GeneralesSQL"));
+                            break;
+                        case ProductsID.NominasID:
+                            databases.Add(await SQLUtil.GetDBGeneral_nomGenerales(product.Server, product.Instance, product.User, product.Password, "nomGenerales"));
+                            break;
+                        case ProductsID.ComercialID:
+                            databases.Add(await SQLUtil.GetDBGeneral_Comercial(product.Server, product.Instance, product.User, product.Password, "CompacWAdmin", "RepositorioAdminPAQ"));
+                            break;
+                    }
+                }
+                catch (Exception e)
+                {
+                    _trackingUtil.TrackException(e);
                 }
             }
 
             ProductContants.ADD add = new ProductContants.ADD();
             if (_registryUtil.ExistsProductInstalledByName(add.INSTALLED_NAME))
             {
-                Product productADD = await GetProductDataADDAsync(add);
-                databases.Add(await SQLUtil.GetDBGeneral_DBDirectory(productADD.Server, productADD.Instance, productADD.User, productADD.Password, "DB_Directory"));
+                try
+                {
+                    Product productADD = await GetProductDataADDAsync(add);
+                    databases.Add(await SQLUtil.GetDBGeneral_DBDirectory(productADD.Server, productADD.Instance, productADD.User, productADD.Password, "DB_Directory"));
+                }
+                catch (Exception e)
+                {
+                    _trackingUtil.TrackException(e);
+                }
             }
             return databases;
         }
@@ -186,16 +201,31 @@ namespace QuabeTix.Backup.Core
             string content = installed.ConfigurationContentFile;
             ConfigurationFileType type = installed.ConfigurationFileType;
             installed.Server = _configFileUtil.GetValueByKey(content, type, serverKey);
-            string instance = _configFileUtil.GetValueByKey(content, type, instanceKey);
+            string instance = ReadOptional(content, type, instanceKey);
             installed.Instance = string.IsNullOrEmpty(instance) ? null : instance;
-            installed.User = _configFileUtil.GetValueByKey(content, type, userKey);
+            installed.User = ReadOptional(content, type, userKey);
             installed.Password = _configFileUtil.GetValueByKey(content, type, passwordKey);
 
-            string encrypted = _configFileUtil.GetValueByKey(content, type, encryptedKey);
+            string encrypted = ReadOptional(content, type, encryptedKey);
             bool isEncrypted = !string.IsNullOrEmpty(encrypted) && encrypted != "0" && !encrypted.Equals("false", StringComparison.OrdinalIgnoreCase);
             if (isEncrypted && product.CryptoProvider != null && !string.IsNullOrEmpty(installed.Password))
             {
                 installed.Password = product.CryptoProvider.Decrypt(installed.Password);
+            }
+        }
+
+        /// <summary>
+        /// A key the configuration lacks reads as empty; GetValueByKey throws for it.
+        /// </summary>
+        private string ReadOptional(string content, ConfigurationFileType type, string key)
+        {
+            try
+            {
+                return _configFileUtil.GetValueByKey(content, type, key);
+            }
+            catch (Exception)
+            {
+                return string.Empty;
             }
         }
     }

@@ -178,6 +178,35 @@ namespace Core.Managers.Tests
             Assert.IsType<BadRequestObjectResult>(await importer.Process(new MemoryStream(Encoding.UTF8.GetBytes("<ArrayOfBitacoraScheduler>")), "rota.xml"));
         }
 
+        [Fact]
+        public async Task AddConnectionWithoutAnInstanceIsReadAsDefault()
+        {
+            Telemetry.Enabled = false;
+            string root = Directory.CreateTempSubdirectory().FullName;
+            // The ADD's client configuration: its keys are the positions of add[6] to add[10]; add[7], the instance, has no value.
+            string adds = string.Concat(Enumerable.Range(0, 11).Select(i => i == 7 ? "<add key=\"Instancia\" />" : $"<add key=\"k{i}\" value=\"{(i == 10 ? "0" : "v" + i)}\" />"));
+            File.WriteAllText(Path.Combine(root, @"ConfiguradorADD\ConfigurationClient.config"), $"<AddViewer><AddViewerSection>{adds}</AddViewerSection></AddViewer>");
+            var registry = new Registry { Installed = "ADD" };
+            registry.Values["DIRECTORIOCLIENTEADD"] = root;
+            var manager = new ProductManager(registry, new ConfigFileUtil(), new Repository(), new TrackingUtil());
+
+            Product add = await manager.GetProductDataADDAsync(new ProductContants.ADD());
+
+            Assert.Equal(("v6", null, "v8", "v9"), (add.Server, add.Instance, add.User, add.Password));
+        }
+
+        [Fact]
+        public async Task GeneralDatabaseThatCantBeReadIsLeftOut()
+        {
+            Telemetry.Enabled = false;
+            // A password with a ';' breaks its connection string, so neither general database can be read.
+            var contabilidad = new Product("BriteVex® Contabilidad") { Server = "PC01", User = "sa", Password = "clave;rota" };
+            var nominas = new Product("BriteVex® Nóminas") { Server = "PC01", User = "sa", Password = "clave;rota" };
+            var manager = new ProductManager(new Registry(), new ConfigFileUtil(), new Repository(), new TrackingUtil());
+
+            Assert.Empty(await manager.GetDatabasesgenerales(new List<Product> { contabilidad, nominas }));
+        }
+
         /// <summary>A dBase III table of three 60-character fields.</summary>
         static void WriteCatalog(string path, params (string, string, string)[] rows)
         {

@@ -98,7 +98,7 @@ namespace QuabeTix.Backup.Core
             {
                 string path = item.filePath.Replace("/", "\\");
 
-                string pathWithoutFileName = System.IO.Path.GetDirectoryName(path);
+                string pathWithoutFileName = System.IO.Path.GetDirectoryName(item.filePath).Replace('/', '\\');
 
                 string pattern = @"[^\\]+";
 
@@ -117,7 +117,7 @@ namespace QuabeTix.Backup.Core
                             paths.Add(newPath, countId);
 
 
-                            string pathParent = System.IO.Path.GetDirectoryName(newPath);
+                            string pathParent = System.IO.Path.GetDirectoryName(newPath.Replace('\\', '/')).Replace('/', '\\');
 
                             int parent = 0;
 
@@ -151,7 +151,7 @@ namespace QuabeTix.Backup.Core
                 {
                     ID = countId,
                     ParentID = paths[pathWithoutFileName],
-                    Name = Path.GetFileName(path),
+                    Name = Path.GetFileName(item.filePath),
                     Date = item.datefile,
                     IsFile = "1",
                     size = item.size.ToString("0.00")

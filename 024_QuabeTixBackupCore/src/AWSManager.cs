@@ -98,7 +98,7 @@ namespace QuabeTix.Backup.Core
             {
                 string path = item.filePath.Replace("/", "\\");
 
-                string pathWithoutFileName = System.IO.Path.GetDirectoryName(item.filePath).Replace('/', '\\');
+                string pathWithoutFileName = System.IO.Path.GetDirectoryName(path.Replace('\\', '/')).Replace('/', '\\');
 
                 string pattern = @"[^\\]+";
 
@@ -151,7 +151,7 @@ namespace QuabeTix.Backup.Core
                 {
                     ID = countId,
                     ParentID = paths[pathWithoutFileName],
-                    Name = Path.GetFileName(item.filePath),
+                    Name = Path.GetFileName(path.Replace('\\', '/')),
                     Date = item.datefile,
                     IsFile = "1",
                     size = item.size.ToString("0.00")

@@ -172,8 +172,8 @@ namespace LanvoDor.LocalStorage
             if (!PERSISTENT_ENABLED)
                 throw new NotSupportedException("I need to enable persistence for transactionality");
             SqlConnection cnxn = this.GetConnection<T>(identityWorkID);
-            // The connection comes back unopened. It has to be opened before BeginTransaction, or
-            // SqlClient throws.
+            // A reused persistent connection is already open; a new one is opened here.
+            if (cnxn.State != System.Data.ConnectionState.Open) cnxn.Open();
             return cnxn.BeginTransaction();
         }
 
@@ -182,6 +182,7 @@ namespace LanvoDor.LocalStorage
             if (!PERSISTENT_ENABLED)
                 throw new NotSupportedException("I need to enable persistence for transactionality");
             SqlConnection cnxn = this.GetConnection<T>(identityWorkID);
+            if (cnxn.State != System.Data.ConnectionState.Open) cnxn.Open();
             return cnxn.BeginTransaction(transactionName);
         }
 
@@ -190,6 +191,7 @@ namespace LanvoDor.LocalStorage
             if (!PERSISTENT_ENABLED)
                 throw new NotSupportedException("I need to enable persistence for transactionality");
             SqlConnection cnxn = this.GetConnection<T>(identityWorkID);
+            if (cnxn.State != System.Data.ConnectionState.Open) cnxn.Open();
             return cnxn.BeginTransaction(iso, transactionName);
 
         }
@@ -199,6 +201,7 @@ namespace LanvoDor.LocalStorage
             if (!PERSISTENT_ENABLED)
                 throw new NotSupportedException("I need to enable persistence for transactionality");
             SqlConnection cnxn = this.GetConnection<T>(identityWorkID);
+            if (cnxn.State != System.Data.ConnectionState.Open) cnxn.Open();
             return cnxn.BeginTransaction(iso);
         }
 

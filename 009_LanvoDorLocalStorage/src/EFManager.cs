@@ -494,6 +494,7 @@ namespace LanvoDor.LocalStorage
 
                 using (var connection = GetConnection<T>(identityWorkId))
                 {
+                    if (connection.State != ConnectionState.Open) connection.Open();
 
                     // The stored procedure is named after T, because toExecute is a List<T>.
                     using (var command = new SqlCommand(toExecute.GetType().GetGenericArguments()[0].Name, connection))

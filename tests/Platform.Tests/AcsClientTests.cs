@@ -5,6 +5,7 @@ using System.Threading;
 using LanvoDor.Common.Library.Public;
 using LanvoDor.Security.ACS.Client;
 using LanvoDor.Security.ACS.Client.Schema.Entities;
+using LanvoDor.Security.ACS.ManageException;
 using LanvoDor.Security.Token.Schema;
 using LanvoDor.Session.Client;
 using LanvoDor.Session.ManageException;
@@ -34,6 +35,22 @@ namespace Platform.Tests
             Assert.Equal(("svc-1", "svc-1", "svc-2"), (first, second, third));
             Assert.All(server.Requests, r => Assert.Equal("/LoginService", r.Path));
             Assert.Contains(name, server.Requests.First().Body);
+        }
+
+        [Fact]
+        public void AUserLogsInWithoutATokenAndLogsOutItsTokensSession()
+        {
+            using var server = new LocalServer(r => (200, Token(TokenTypeCollection.TokenType.Identity, DateTime.UtcNow.AddHours(1), "Bearer usuario")));
+            var client = new ACSClient(server.Url);
+
+            var token = client.Login("ana", "clave", LoginType.LoginTypeEnum.UserCredential).AccessToken;
+            client.LogOut(token);
+            Assert.Throws<ACSAuthenticationException>(() => client.LogOut(new AccessToken { Id = "sin-guid" }));
+
+            var (login, release) = (server.Requests.First(), server.Requests.Last());
+            Assert.Equal(2, server.Requests.Count);
+            Assert.Equal(("/LoginUser", "", "ana"), (login.Path, login.Headers["Authorization"] ?? "", JsonSerializer.DeserializeObject<LoginUserParams>(login.Body).UserCredential.Name));
+            Assert.Equal(("/Session/Release", "Bearer usuario", Guid.Parse(token.Id)), (release.Path, release.Headers["Authorization"], JsonSerializer.DeserializeObject<ReleaseSessionParams>(release.Body).SessionID));
         }
 
         [Fact]

@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using LanvoDor.ApiUtils.Client.Exceptions;
+using LanvoDor.ApiUtils.RFC7807Standard;
 using LanvoDor.ApiUtils.Schema.Attribute;
 using LanvoDor.Diagnostic.Tracking.Client;
 using Microsoft.ApplicationInsights;
 using Microsoft.ApplicationInsights.Channel;
 using Microsoft.ApplicationInsights.DataContracts;
 using Microsoft.ApplicationInsights.Extensibility;
+using Newtonsoft.Json;
 
 namespace Platform.Tests
 {
@@ -33,6 +36,20 @@ namespace Platform.Tests
             Assert.Empty(Invalid(new Upload { Content = "aG9sYQ==", Signature = "", Day = DayOfWeek.Monday }));
             Assert.Equal(new[] { "Content", "Day" }, Invalid(new Upload { Content = "", Day = (DayOfWeek)9 }));
             Assert.Equal(new[] { "Content", "Signature" }, Invalid(new Upload { Content = "no es base 64", Signature = "abc" }));
+        }
+
+        [Fact]
+        public void AnErrorBodyReadsBackAsProblemDetailsWithEachInvalidParameter()
+        {
+            var upload = new Upload { Content = "", Day = (DayOfWeek)9 };
+            var results = new List<ValidationResult>();
+            Validator.TryValidateObject(upload, new ValidationContext(upload), results, true);
+            var error = new ApiCallException(JsonConvert.SerializeObject(new ParametersValidationProblemDetails("invalid-parameters", 400, "Parámetros inválidos", results)), 400);
+
+            var problem = error.GetErrorContent<ParametersValidationProblemDetails>();
+
+            Assert.Equal((400, "Parámetros inválidos"), (error.GetProblemDetails().Status, error.GetProblemDetails().Title));
+            Assert.Equal(new[] { "Content", "Day" }, problem.InvalidParams.Select(p => p.Name).OrderBy(n => n));
         }
 
         class Recorder : ITelemetryChannel

@@ -57,6 +57,28 @@ namespace Platform.Tests
         }
 
         [Fact]
+        public void ARenameClearsTheCachedInstanceListAndARefusedCreationCarriesItsCode()
+        {
+            var (app, id, name) = (Guid.NewGuid(), Guid.NewGuid(), "Matriz");
+            var handler = new Handler(r => r.RequestUri.AbsolutePath.EndsWith("BeforeCreation")
+                ? (HttpStatusCode.Conflict, new { ServiceException = new { ExceptionMessage = "Ya existe", ErrorCode = 409, Code = "D1", ExceptionType = "Instance" } })
+                : (HttpStatusCode.OK, r.Method == HttpMethod.Get ? new List<UserCompaniesResult> { new UserCompaniesResult { InstanceID = id, InstanceName = name } } : null));
+            var client = new InstanceClient(Cache(), Caller(handler));
+
+            client.GetInstances("Bearer u", app, TimeSpan.FromMinutes(1));
+            client.GetInstances("Bearer u", app, TimeSpan.FromMinutes(1));
+            name = "Matriz Norte";
+            client.UpdateInstance("Bearer u", id, name);
+            var renamed = client.GetInstances("Bearer u", app, TimeSpan.FromMinutes(1)).Single();
+            client.DeleteInstance("Bearer u", id);
+            var refused = Assert.Throws<AggregateException>(() => client.BeforeCreate("Bearer u", app, "AAA010101AAA", "Matriz")).InnerException;
+
+            Assert.Equal("Matriz Norte", renamed.InstanceName);
+            Assert.Equal(409, Assert.IsType<ApiException>(refused).ErrorCode);
+            Assert.Equal(new[] { $"GET /api/Instances/Apps/{app}", $"PUT /api/Instances/{id}", $"GET /api/Instances/Apps/{app}", $"DELETE /api/Instances/{id}", "POST /api/Instances/BeforeCreation" }, handler.Requests);
+        }
+
+        [Fact]
         public void AppsAreCachedOnlyWhenOneIsActiveAndServiceErrorsCarryTheirCode()
         {
             var status = AppStatusEnum.Expired;

@@ -61,5 +61,40 @@ namespace Platform.Tests
             Assert.Equal(ServicePermissionClient.DELETEELEMENTLIST, refused.Message);
             Assert.Equal(("/api/Permission/Find", work), (server.Requests.Single().Path, JsonSerializer.DeserializeObject<QueryParams>(server.Requests.Single().Body).IdentityWorkID));
         }
+
+        [Fact]
+        public void APolicyGivenAsXmlIsExecutedForItsResultAndRefusedWhenInactive()
+        {
+            var policy = new Policy { ID = Guid.NewGuid(), Name = "doble", CategoryID = 6, ExpressionTypeID = 1, Expression = "@Int32 * 2", StatusID = 1 };
+            string xml = SerializerXml.SerializeObject(new List<Policy> { policy });
+
+            var result = PoliciesEvaluator.ExecutePolicy(new List<ValidateRequiredObjects> { new ValidateRequiredObjects { Object = 21 } }, xml).Single();
+            policy.StatusID = 2;
+            var inactive = Assert.Throws<PolicyException>(() => PoliciesEvaluator.GetPolicy(SerializerXml.SerializeObject(new List<Policy> { policy })));
+
+            Assert.Equal((policy.ID, (object)42), (result.PolicyID, result.ResultToReturn));
+            Assert.Equal(300, inactive.ErrorCode);
+        }
+
+        [Fact]
+        public void RolesAreFoundByNameAndGivenToAnIdentity()
+        {
+            var roles = new List<Role> { new Role { ID = Guid.NewGuid(), Name = "Administrador" }, new Role { ID = Guid.NewGuid(), Name = "Consulta" } };
+            using var server = new LocalServer(r =>
+            {
+                if (r.Path != "/api/Role/Find") return (200, "");
+                var filter = JsonSerializer.DeserializeObjectNewtonsoft<ExpressionNode>(JsonSerializer.DeserializeObject<QueryParams>(r.Body).Query).ToBooleanExpression<Role>().Compile();
+                return (200, JsonSerializer.SerializeObject(roles.Where(filter)));
+            });
+            var client = new RoleClient(server.Url, "Bearer u");
+            var (identity, work) = (Guid.NewGuid(), Guid.NewGuid());
+
+            var found = client.GetRolesByName("Admin", work).Single();
+            client.AddRoleToIdentity(identity, work, new List<RoleToRelate> { new RoleToRelate { RoleID = found.ID, StatusID = PermissionEnums.Status.Active } });
+
+            var sent = JsonSerializer.DeserializeObject<IdentityRoleParams>(server.Requests.Last().Body);
+            Assert.Equal(roles[0].ID, found.ID);
+            Assert.Equal(("/api/IdentityRole/Add", identity, work, found.ID), (server.Requests.Last().Path, sent.IdentityID, sent.IdentityWorkID, sent.RolesToRelate.Single().RoleID));
+        }
     }
 }

@@ -38,5 +38,17 @@ namespace Platform.Tests
             Assert.Equal("no encontrado", plain.Message);
             Assert.All(server.Requests, r => Assert.Equal("GET", r.Method));
         }
+
+        [Fact]
+        public void AServiceIsFoundThroughItsHelpPageOrTheStatusItAnswers()
+        {
+            using var server = new LocalServer(r => (r.Path == "/help/operations/Login" ? 200 : r.Path == "/creado" ? 201 : 404, ""));
+
+            ServiceHelper.VerifyService(server.Url, "Login");
+            var missing = Assert.Throws<Exception>(() => ServiceHelper.VerifyService(server.Url, "Otro"));
+
+            Assert.StartsWith("No existe el servicio", missing.Message);
+            Assert.Equal((true, false), (ServiceHelper.VerifyService(server.Url + "help/operations/Login", System.Net.HttpStatusCode.OK), ServiceHelper.VerifyService(server.Url + "creado", System.Net.HttpStatusCode.OK)));
+        }
     }
 }

@@ -98,7 +98,7 @@ app.MapPost("/layer2/api/Companies", async (HttpRequest r) =>
     if (Caller(r) is not AccessToken t) return L2Refused();
     var ask = await Read<JObject>(r);
     var service = (Guid)ask["licenseServiceID"];
-    var company = new L2Company(Guid.NewGuid(), (string)ask["rfc"], service, licences.GetOrAdd((t.IdentityID, service), _ => Guid.NewGuid()));
+    var company = new L2Company(Guid.NewGuid(), (string)ask["rfc"], licences.GetOrAdd((t.IdentityID, service), _ => Guid.NewGuid()));
     companies[company.ID] = company;
     return Json(new { CompanyID = company.ID, GrantedLicenseServiceID = service, company.LicenseID });
 });
@@ -360,7 +360,7 @@ static IResult Json(object value, int status = 200) => Results.Content(JsonConve
 static Delegate Filter(string node) => ((LambdaExpression)LanvoDor.Common.Library.Public.JsonSerializer.DeserializeObjectNewtonsoft<ExpressionNode>(node).ToExpression()).Compile();
 static List<T> Where<T>(IEnumerable<T> items, string node) => items.Where((Func<T, bool>)Filter(node)).ToList();
 
-record L2Company(Guid ID, string RFC, Guid LicenseServiceID, Guid LicenseID);
+record L2Company(Guid ID, string RFC, Guid LicenseID);
 
 class L2Instance
 {

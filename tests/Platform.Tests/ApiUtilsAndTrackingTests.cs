@@ -38,6 +38,20 @@ namespace Platform.Tests
             Assert.Equal(new[] { "Content", "Signature" }, Invalid(new Upload { Content = "no es base 64", Signature = "abc" }));
         }
 
+        class Holiday
+        {
+            [IsEnumInRange] public DayOfWeek? Day { get; set; }
+        }
+
+        [Fact]
+        public void AnEmptyOptionalEnumIsValid()
+        {
+            var (holiday, results) = (new Holiday(), new List<ValidationResult>());
+
+            Assert.True(Validator.TryValidateObject(holiday, new ValidationContext(holiday), results, true));
+            Assert.Empty(results);
+        }
+
         [Fact]
         public void AnErrorBodyReadsBackAsProblemDetailsWithEachInvalidParameter()
         {

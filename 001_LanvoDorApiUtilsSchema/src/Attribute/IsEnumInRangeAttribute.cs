@@ -15,8 +15,10 @@ namespace LanvoDor.ApiUtils.Schema.Attribute
 
         protected override ValidationResult IsValid(object value, ValidationContext validationContext)
         {
-            // value must not be null, since GetType is called on it; a number cast to the enum
+            // a null value is not checked here; a number cast to the enum
             // that matches no named member fails here.
+            if (value == null)
+                return ValidationResult.Success;
             if (!Enum.IsDefined(value.GetType(), value))
                 return new ValidationResult($"{validationContext.DisplayName} is not in range.", new List<string> { validationContext.DisplayName });
 

@@ -69,5 +69,17 @@ namespace Platform.Tests
             Assert.Equal(7000, refused.ErrorCode);
             Assert.Equal(new[] { "/ValidateToken", "/Session/Validate", "/Session/Validate", "/ValidateToken" }, server.Requests.Select(r => r.Path));
         }
+
+        [Fact]
+        public void AFilteredReadFindsNoAttributesWhenTheServiceReturnsNoSession()
+        {
+            using var server = new LocalServer(r => r.Path == "/ValidateToken"
+                ? (200, JsonSerializer.SerializeObject(new AccessToken { Id = Guid.NewGuid().ToString(), TokenType = TokenTypeCollection.TokenType.Identity, AuthorizationHeader = r.Headers["Authorization"] }))
+                : (200, JsonSerializer.SerializeObject(new GetSessionResult())));
+
+            var attributes = new SessionClient("Bearer usuario", server.Url).GetAttributes(a => a.Key == "empresa");
+
+            Assert.Empty(attributes);
+        }
     }
 }

@@ -163,7 +163,7 @@ namespace LanvoDor.Session.Client
             {
                 // The filter runs locally on the dictionary already fetched. A fresh copy is
                 // built, so changing the result does not alter the session.
-                return GetAttributes().Where(queryExpression).ToDictionary(p => p.Key, p => p.Value);
+                return (GetAttributes() ?? new Dictionary<string, string>()).Where(queryExpression).ToDictionary(p => p.Key, p => p.Value);
             }
         #endregion
     }

@@ -79,6 +79,20 @@ namespace Platform.Tests
         }
 
         [Fact]
+        public void InstancesListedForOneAppAreNotReturnedForAnother()
+        {
+            var (first, second) = (Guid.NewGuid(), Guid.NewGuid());
+            var handler = new Handler(r => (HttpStatusCode.OK, new List<UserCompaniesResult> { new UserCompaniesResult { InstanceName = r.RequestUri.AbsolutePath.EndsWith(first.ToString()) ? "Matriz" : "Sucursal" } }));
+            var client = new InstanceClient(Cache(), Caller(handler));
+
+            client.GetInstances("Bearer u", first, TimeSpan.FromMinutes(1));
+            var listed = client.GetInstances("Bearer u", second, TimeSpan.FromMinutes(1)).Single();
+
+            Assert.Equal("Sucursal", listed.InstanceName);
+            Assert.Equal(new[] { $"GET /api/Instances/Apps/{first}", $"GET /api/Instances/Apps/{second}" }, handler.Requests);
+        }
+
+        [Fact]
         public void AppsAreCachedOnlyWhenOneIsActiveAndServiceErrorsCarryTheirCode()
         {
             var status = AppStatusEnum.Expired;

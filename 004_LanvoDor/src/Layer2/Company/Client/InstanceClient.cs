@@ -181,17 +181,21 @@ namespace LanvoDor.Layer2.Company.Client
             // caller gives a duration.
             cacheExpiration = (cacheExpiration == default(TimeSpan)) ? TimeSpan.FromMilliseconds(1) : cacheExpiration;
 
-            // The key ignores appID, so within the expiration a list cached for one app is
-            // returned for another.
+            // The list key ignores appID; a companion entry records which app the cached list
+            // belongs to, and a list cached for another app is not reused.
             string INSKEY = INSTKEYPREFFIX + "|" + authHeader;
+            string APPKEY = INSKEY + "|App";
 
             List<UserCompaniesResult> result = await _chmgr.GetAsync<List<UserCompaniesResult>>(INSKEY);
+            if (result != null && await _chmgr.GetAsync<string>(APPKEY) != appID.ToString())
+                result = null;
 
             if (result == null)
             {
                 var response = await _restClient.GetAsync(INSTANCEEP + $"/Apps/{appID}", authHeader);
                 result = await response.ToAsync<List<UserCompaniesResult>>();
                 // Unlike the licence list, the result is cached even if null or empty.
+                await _chmgr.SetAsync(APPKEY, appID.ToString(), cacheExpiration);
                 await _chmgr.SetAsync(INSKEY, result, cacheExpiration);
             }
 

@@ -107,7 +107,7 @@ namespace LanvoDor.Identity.ManageException
         /// </summary>
         public const string IDENTITY_PROVIDER_FACTORY_ERROR = "Error al crear la instancia para el proveedor de identidad {0} ,no se encontró en el ensamblado.";
         public const string POLICIES_MANAGER_FACTORY_ERROR = " Error al crear la instancia para el manejador de políticas {0}, no se encontró en el ensamblado.";
-        public const string GRAPH_OBJECT_HELPER_ERROR = "Error al crear la instancia para el Graph Object Helper{}, no se encontró el ensamblado.";
+        public const string GRAPH_OBJECT_HELPER_ERROR = "Error al crear la instancia para el Graph Object Helper {0}, no se encontró el ensamblado.";
         public const string INCONSISTENT_IDENTITY = "La identidad solicitada {0} presenta inconsistencias";
         public const string INCORRECT_IDENTITY_PASS = "La identidad {0} no existe o no es del tipo correcto para esta operación";
         public const string IDENTITY_NOT_FOUND = "La identidad solicitada {0} no existe";

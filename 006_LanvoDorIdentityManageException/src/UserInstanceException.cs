@@ -34,12 +34,12 @@ namespace LanvoDor.Identity.ManageException
 
         public override BaseException getDefault(MethodBase methodBase)
         {
-            return new InstanceException(HashUtils.getHash(methodBase), baseMessage);
+            return new UserInstanceException(HashUtils.getHash(methodBase), baseMessage);
         }
 
         public override BaseException getDefault(MethodBase methodBase, string message)
         {
-            return new InstanceException(HashUtils.getHash(methodBase), message);
+            return new UserInstanceException(HashUtils.getHash(methodBase), message);
         }
         /// <summary>
         /// Passes the numeric errorcode through. The other default overloads build the error from
@@ -47,7 +47,7 @@ namespace LanvoDor.Identity.ManageException
         /// </summary>
         public override BaseException getDefault(MethodBase methodBase, string message, int errorcode)
         {
-            return new InstanceException(errorcode, HashUtils.getHash(methodBase), message);
+            return new UserInstanceException(errorcode, HashUtils.getHash(methodBase), message);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace LanvoDor.Identity.Schema
 	{
 		#region Properties
 		[DataMember]
-		public virtual string Alias { get; }
+		public virtual string Alias { get; set; }
 
 		private int statusIDField;
 

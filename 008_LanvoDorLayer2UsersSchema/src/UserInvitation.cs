@@ -89,6 +89,7 @@ namespace LanvoDor.Layer2.Users.Schema
             this.Name = name;
             this.LastName = lastName;
             this.SecondLastName = secondLastName;
+            this.ExpirationDate = expirationDate;
             // Timestamp is set again in local time after the chained constructor has already set
             // it.
             base.Timestamp = DateTime.Now;

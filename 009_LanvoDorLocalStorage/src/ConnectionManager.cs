@@ -148,14 +148,14 @@ namespace LanvoDor.LocalStorage
             SqlConnection cnxn = null;
             string cString = null;
             string schemaName = GetSchemaName<T>();
-            // The cache key is the work ID followed by the schema name, for example "3f2a…c1" +
-            // "LanvoDor.Storage.Schema.Sales". A hit returns a new, unopened SqlConnection built
-            // from the cached string, and it skips the persistent pool.
-            if (!connectionsTrings.TryGetValue($"{identityWorkID}{schemaName}", out cString))
+            // The cache key is the work ID, the schema name and the persistence mode, for example
+            // "3f2a…c1" + "LanvoDor.Storage.Schema.Sales" + "True". A hit returns a new, unopened
+            // SqlConnection built from the cached string, and it skips the persistent pool.
+            if (!connectionsTrings.TryGetValue($"{identityWorkID}{schemaName}{PERSISTENT_ENABLED}", out cString))
             {
                 string connectionString = this.GetPlataformConnection<T>();
                 (cnxn, cString) = GetConnection<T>(connectionString, identityWorkID);
-                connectionsTrings.TryAdd($"{identityWorkID}{schemaName}", cString);
+                connectionsTrings.TryAdd($"{identityWorkID}{schemaName}{PERSISTENT_ENABLED}", cString);
             }
             else
             {
@@ -211,7 +211,7 @@ namespace LanvoDor.LocalStorage
         {
             // In persistent mode the "Enlist=false;" fragment is stripped, so connections can
             // enlist in an ambient transaction. The cached string keeps the stripped form, so the
-            // cache entry depends on the mode of whichever instance filled it first.
+            // cache key includes the mode.
             if (PERSISTENT_ENABLED)
                 connectionString = connectionString.Replace("Enlist=false;", string.Empty);
             if (IsAppObject<T>())

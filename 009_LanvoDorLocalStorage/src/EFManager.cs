@@ -764,13 +764,30 @@ namespace LanvoDor.LocalStorage
             }
 
 
-            // Each order is built from the original query, not from the one before it.
+            // The first order is built with OrderBy and each later one is added with ThenBy.
             foreach (var param in OrderParamsList)
             {
-                theQuery = OrderBy(query, param.Property, param.Ascending);
+                theQuery = theQuery == query ? OrderBy(query, param.Property, param.Ascending) : ThenBy(theQuery, param.Property, param.Ascending);
             }
 
             return theQuery;
+        }
+
+        private IQueryable<T> ThenBy<T>(IQueryable<T> query, string propertyName, bool ascending)
+        {
+            try
+            {
+                var parameter = Expression.Parameter(typeof(T));
+                var property = Expression.PropertyOrField(parameter, propertyName);
+                var resultMethod = ascending ? "ThenBy" : "ThenByDescending";
+                MethodCallExpression result = Expression.Call(typeof(Queryable), resultMethod, new Type[] { typeof(T), property.Type }, query.Expression,
+                    Expression.Quote(Expression.Lambda(property, parameter)));
+                return query.Provider.CreateQuery<T>(result);
+            }
+            catch
+            {
+                return query;
+            }
         }
         /// <summary>
         /// This builds a call to Queryable.OrderBy or OrderByDescending for a member named at

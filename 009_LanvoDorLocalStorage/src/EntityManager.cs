@@ -368,8 +368,8 @@ namespace LanvoDor.LocalStorage
         {
             try
             {
-                // The entities are first checked to exist by ID. The loaded copies are discarded,
-                // and the caller's entities are the ones saved.
+                // The entities are first checked to exist by ID. The loaded copies only supply the
+                // stored CreationDate, and the caller's entities are the ones saved.
                 PreviousUpdate(objectUpdate);
                 efManager.BulkUpdateEntities<T>(objectUpdate.Entities, objectUpdate.IdentityWorkID);
             }
@@ -393,7 +393,7 @@ namespace LanvoDor.LocalStorage
             try
             {
                 // Update reuses the create stamping. It sets Active to true, clears DeleteDate,
-                // and resets CreationDate on catalog entities to the update time. Updating a
+                // and keeps the stored CreationDate on catalog entities. Updating a
                 // soft-deleted record therefore reactivates it.
                 PreviousUpdate(objectUpdate);
                 efManager.UpdateEntities<T>(objectUpdate.Entities, objectUpdate.IdentityWorkID);
@@ -626,15 +626,22 @@ namespace LanvoDor.LocalStorage
 
         private void PreviousUpdate<T>(UpdateEntityGenericParams<T> objectUpdate) where T : LanvoDor.Common.Base.Schema.BaseEntity
         {
-            // This only verifies existence and throws on any missing ID. Its return value is not
-            // used.
-            GetEntitesToUpdate<T>(objectUpdate.Entities.Select(x => x.ID).ToList(), objectUpdate.IdentityWorkID);
+            // This verifies existence and throws on any missing ID. The stored entities keep the
+            // original CreationDate.
+            var storedEntities = GetEntitesToUpdate<T>(objectUpdate.Entities.Select(x => x.ID).ToList(), objectUpdate.IdentityWorkID).ToDictionary(x => x.ID, x => x);
             // The timestamp is taken after the existence query, so it reflects the time the entity
             // was stamped, not the time of the lookup.
             var timeStamp = DateTime.UtcNow;
             ValidateEntitiesApp(objectUpdate.Entities, objectUpdate.IdentityWorkID);
             ValidateCatalogFields(objectUpdate.Entities, objectUpdate.IdentityWorkID);
             SetPropertiesBaseEntityCreate(timeStamp, objectUpdate.Entities);
+            foreach (var entity in objectUpdate.Entities.OfType<CatalogEntity>())
+            {
+                if (storedEntities.TryGetValue(entity.ID, out var stored) && stored is CatalogEntity storedCatalog)
+                {
+                    entity.CreationDate = storedCatalog.CreationDate;
+                }
+            }
         }
 
         private List<T> PreviousDelete<T>(DeleteEntityGenericParams objectDelete) where T : LanvoDor.Common.Base.Schema.BaseEntity
@@ -660,8 +667,14 @@ namespace LanvoDor.LocalStorage
         /// </summary>
         private void ValidateIncludesCreate<T>(DateTime timeStamp, IList<T> listObjType)
         {
+            ValidateIncludesCreate(timeStamp, listObjType, new List<object>());
+        }
+
+        private void ValidateIncludesCreate<T>(DateTime timeStamp, IList<T> listObjType, List<object> visited)
+        {
             foreach (var objType in listObjType)
             {
+                visited.Add(objType);
                 var properties = objType.GetType().GetProperties();
                 // Calling GetValue on every public property includes indexers or getters that
                 // throw. Any such exception propagates and ends up wrapped by the calling method.
@@ -670,7 +683,7 @@ namespace LanvoDor.LocalStorage
                 {
 
                     ValidateIsCatalog(objectInclude.GetType().GetProperties());
-                    if (objectInclude is BaseEntity baseEntity)
+                    if (objectInclude is BaseEntity baseEntity && !visited.Any(v => ReferenceEquals(v, baseEntity)))
                     {
                         if (baseEntity is CatalogEntity catalogEntity)
                         {
@@ -681,7 +694,7 @@ namespace LanvoDor.LocalStorage
                         baseEntity.Active = true;
                         var lista = new List<BaseEntity>();
                         lista.Add(baseEntity);
-                        ValidateIncludesCreate(timeStamp, lista);
+                        ValidateIncludesCreate(timeStamp, lista, visited);
                     }
                 }
             }

@@ -342,8 +342,8 @@ namespace LanvoDor.LocalStorage
         }
 
         /// <summary>
-        /// The Ids argument is never copied into GetEntitiesByIdParams, so the query carries only
-        /// the type, includes, paging, ordering and identity. The result is keyed by Guid.
+        /// The Ids argument is copied into GetEntitiesByIdParams together with the type, includes,
+        /// paging, ordering and identity. The result is keyed by Guid.
         /// </summary>
         public Dictionary<Guid, T> GetByIds(List<Guid> Ids, string[] objectsToInclude = null, int pageNumber = 0, int pageSize = 0, List<OrderParams> orderParamsList = null, Guid identityWorkID = default(Guid))
         {
@@ -351,6 +351,7 @@ namespace LanvoDor.LocalStorage
             var type = typeof(T).FullName;
             var queryObject = new GetEntitiesByIdParams
             {
+                Ids = Ids,
                 TypeObject = type,
                 EntityIncludes = objectsToInclude,
                 PageSize = pageSize,
@@ -365,7 +366,7 @@ namespace LanvoDor.LocalStorage
         }
 
         /// <summary>
-        /// Same request as GetByIds; Ids is likewise not placed in the parameters.
+        /// Same request as GetByIds; Ids is likewise placed in the parameters.
         /// </summary>
         public async Task<Dictionary<Guid, T>> GetByIdsAsync(List<Guid> Ids, string[] objectsToInclude = null, int pageNumber = 0, int pageSize = 0, List<OrderParams> orderParamsList = null, Guid identityWorkID = default(Guid))
         {
@@ -373,6 +374,7 @@ namespace LanvoDor.LocalStorage
             var objectType = typeof(T).FullName;
             var queryObject = new GetEntitiesByIdParams
             {
+                Ids = Ids,
                 TypeObject = objectType,
                 EntityIncludes = objectsToInclude,
                 PageSize = pageSize,

@@ -77,6 +77,17 @@ namespace Platform.Tests
         }
 
         [Fact]
+        public void APolicyThatStopsAtTheFirstErrorReportsItInAPolicyException()
+        {
+            var policy = new Policy { ID = Guid.NewGuid(), Name = "monto", CategoryID = 6, ExpressionTypeID = 1, Expression = "@Int32 > 100", StatusID = 1 };
+            string xml = SerializerXml.SerializeObject(new List<Policy> { policy });
+
+            var rejected = Assert.Throws<PolicyException>(() => PoliciesEvaluator.ValidatePolicy(new List<ValidateRequiredObjects> { new ValidateRequiredObjects { Object = 50 } }, xml, false));
+
+            Assert.Equal(policy.ID, rejected.policyExpressionExceptionList.Single().PolicyID);
+        }
+
+        [Fact]
         public void RolesAreFoundByNameAndGivenToAnIdentity()
         {
             var roles = new List<Role> { new Role { ID = Guid.NewGuid(), Name = "Administrador" }, new Role { ID = Guid.NewGuid(), Name = "Consulta" } };

@@ -302,9 +302,9 @@ namespace LanvoDor.Security.Policy.Client
                         PolicyID = policy.ID,
                         Message = ex.Message
                     });
-                    // At the top level with ExecuteAll not false, the error is only recorded and
-                    // evaluation continues; rethrowing with "throw ex" resets the stack trace.
-                    if ((!executeAll.Equals(null) && executeAll == false) || isDescendant)
+                    // At the top level the error is only recorded and reported by EvaluatePolicy;
+                    // rethrowing with "throw ex" resets the stack trace.
+                    if (isDescendant)
                     {
                         throw ex;
                     }

@@ -10,8 +10,11 @@ namespace LanvoDor.Storage.Schema.Parameters.Entities.Manager
     [DataContract]
     public class CreateEntityGenericParams<T>
     {
+        [DataMember]
         public List<T> Entities;
+        [DataMember]
         public string PluginId;
+        [DataMember]
         public Guid IdentityWorkID;
 
         public CreateEntityGenericParams()

@@ -12,8 +12,11 @@ namespace LanvoDor.Storage.Schema.Parameters.Entities.Manager
     [DataContract]
     public class UpdateEntityGenericParams<T>
     {
+        [DataMember]
         public List<T> Entities;
+        [DataMember]
         public string PluginId;
+        [DataMember]
         public Guid IdentityWorkID;
 
         public UpdateEntityGenericParams()

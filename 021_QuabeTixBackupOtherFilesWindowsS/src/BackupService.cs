@@ -477,6 +477,8 @@ namespace QuabeTix.Backup.OtherFilesWindowsService
             // TIME_TO_CHECK_IN_SECONDS later, so runs are spaced from the end of the previous one,
             // not from its start.
             await _timer.DisposeAsync();
+            try
+            {
             var startmessage = "Se iniciará Servicio Other files.";
             await _trackingUtil.WriteAsync(new Tracking(TrackingType.Log, startmessage, string.Empty));
 
@@ -563,11 +565,11 @@ namespace QuabeTix.Backup.OtherFilesWindowsService
                                 await _token.CloseSessionAsync(false);
                                 await _trackingUtil.WriteAsync(new Tracking(TrackingType.Error, "Ocurrió un error al generar los respaldos", i.Exception.ToString()));
                             }
-                            // A timer is created here after the upload completes, and again in the
-                            // finally block.
+                            // A timer is created here after the upload completes; the finally
+                            // block replaces it with the one that stays.
                             _timer = new Timer(DoWork, null, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS), TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
                         }
-                        );
+                        ).Unwrap();
                     }
                 }
                 catch (Exception ex)
@@ -576,6 +578,7 @@ namespace QuabeTix.Backup.OtherFilesWindowsService
                 }
                 finally
                 {
+                    _timer?.Dispose();
                     _timer = new Timer(DoWork, null, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS), TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
                 }
             }
@@ -592,6 +595,13 @@ namespace QuabeTix.Backup.OtherFilesWindowsService
 
             // This runs on every path, so the execution row is always created or refreshed.
             await setnextexecute(executescheduler, lastExecution);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+                _timer?.Dispose();
+                _timer = new Timer(DoWork, null, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS), TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
+            }
         }
 
         /// <summary>

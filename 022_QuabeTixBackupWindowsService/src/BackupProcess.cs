@@ -877,7 +877,7 @@ namespace QuabeTix.Backup.WindowsService
 				// The mask is rotated around today, and each unset day walked back from the end
 				// adds one day. The report window therefore reaches back to the previous alert
 				// day, not to a fixed single day.
-				var day = binary.Substring(pos - 1) + binary.Substring(0, pos - 1);
+				var day = binary.Substring((pos + 6) % 7) + binary.Substring(0, (pos + 6) % 7);
 				int increment = 1;
 				for (int i = 6; i > 0; i--)
 				{
@@ -1354,7 +1354,7 @@ namespace QuabeTix.Backup.WindowsService
 					listschedulers = await _repository.GetAllAsync<SchedulerDate>();
 				}
 
-				listcompanies.ForEach(async p => {
+				foreach (var p in listcompanies) {
 					Guid guid = new Guid();
 					p.GUIDDSL = p.GUIDDSL.Trim(' ');
 					Product updatenameproduct = new List<Product>(Products.Where(x => x.ID == p.ProductID).ToList()).FirstOrDefault();
@@ -1443,7 +1443,7 @@ namespace QuabeTix.Backup.WindowsService
 						if (schedulerupdate.GUID != schedulerinstance.GUID)
 						{
 							var fromGUID = schedulerupdate.GUID;
-							schedulerupdate.GUID = new Guid(p.GUIDDSL);
+							schedulerupdate.GUID = schedulerinstance.GUID;
 							isUpdate = true;
 							var telemetryModel = new Dictionary<string, string>
 							{
@@ -1479,7 +1479,7 @@ namespace QuabeTix.Backup.WindowsService
 
 						
 					}
-				});
+				}
 				// New records are added in one batch after the loop.
 				await _repository.AddAsync<SchedulerDate>(newlistt);
 			}
@@ -1524,6 +1524,8 @@ namespace QuabeTix.Backup.WindowsService
 			catch (Exception ex)
 			{
 				await _trackingUtil.WriteAsync(new Tracking(TrackingType.Error, string.Empty, $"Falló el proceso de obtención de información: {ex.Message}"));
+				schedulersset = schedulersset ?? new List<SchedulerDate>();
+				dbgenerales = schedulersset.Where(x => x.ProductName == "BriteVex® BD Generales").ToList();
 			}
 			
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using QuabeTix.Backup.Core;
@@ -35,6 +36,43 @@ namespace Services.Tests
             Assert.Empty(await new Repository().GetAllAsync<Product>());
             SchedulerExecute execution = Assert.Single(await new Repository().GetAllAsync<SchedulerExecute>());
             Assert.InRange(DateTime.Parse(execution.lastupdate), start, DateTime.Now);
+        }
+
+        /// <summary>Records the summaries that a pass hands over for sending.</summary>
+        public class SentSummaries : DispatchProxy
+        {
+            public List<string> Sent { get; } = new List<string>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                Sent.Add(args[0] + ": " + args[1]);
+                return Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public async Task BackupPassSendsTheWeeklySummariesOnAnAlertDay()
+        {
+            var repository = new Repository();
+            var tracking = new TrackingUtil();
+            // Both summaries on every day of the week from midnight on; the last went out a week ago.
+            await repository.DeleteAsync<EmailAlert>((await repository.GetAllAsync<EmailAlert>()).Select(e => e.ID).ToList());
+            await repository.AddAsync(new List<EmailAlert> { new EmailAlert { Email = "conta@example.com", ResumenSamanalErrores = true, ResumenSamanalExitos = true } });
+            await repository.DeleteAsync<EmailAlertExecute>((await repository.GetAllAsync<EmailAlertExecute>()).Select(e => e.ID).ToList());
+            await repository.AddAsync(new List<EmailAlertExecute> { new EmailAlertExecute { ID = Guid.NewGuid(), TS = DateTime.Now, UTS = DateTime.Now.AddDays(-7) } });
+            // The store seeds its configuration row once its tables exist.
+            GlobalConfiguration global = Assert.Single(await repository.GetAllAsync<GlobalConfiguration>());
+            global.DayEmailAlert = 127;
+            global.UTSEmailAlert = DateTime.Today;
+            await repository.UpdateAsync(new List<GlobalConfiguration> { global });
+            IBackupManager mail = DispatchProxy.Create<IBackupManager, SentSummaries>();
+            var products = new ProductManager(new RegistryUtil(), new ConfigFileUtil(), repository, tracking);
+
+            await new QuabeTix.Backup.WindowsService.BackupProcess(tracking, mail, products, new LoginManager(repository, new LicensingManager()),
+                new SchedulerManager(tracking, repository), repository).fullProcess();
+
+            Assert.Equal(new[] { "conta@example.com: Error al generar el respaldo", "conta@example.com: Resumen de Respaldos realizados con éxito" },
+                ((SentSummaries)mail).Sent);
         }
 
         [Fact]

@@ -35,19 +35,36 @@ namespace QuabeTix.Backup.WindowsService
             Thread.Sleep(90000);
 
             // A due time of zero fires the first pass right away.
-            _timer = new Timer(DoWork, null, TimeSpan.Zero, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
+            _timer = new Timer(DoWork, null, Timeout.Infinite, Timeout.Infinite);
+            _timer.Change(TimeSpan.Zero, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
         }
 
         /// <summary>
         /// The timer is disposed before the pass and recreated afterwards, so passes never overlap
         /// and the ten minutes are counted from the end of a pass. This is async void, so
-        /// exceptions escape it.
+        /// exceptions are caught here.
         /// </summary>
         private async void DoWork(object state)
         {
-            await _timer.DisposeAsync();
-            await _backupProcess.BackupProcessAsync();
-            _timer = new Timer(DoWork, null, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS), TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
+            try
+            {
+                await _timer.DisposeAsync();
+                await _backupProcess.BackupProcessAsync();
+            }
+            catch (Exception ex)
+            {
+                try
+                {
+                    await _trackingUtil.WriteAsync(new Tracking(TrackingType.Information, ex.ToString(), String.Empty));
+                }
+                catch (Exception)
+                {
+                }
+            }
+            finally
+            {
+                _timer = new Timer(DoWork, null, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS), TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
+            }
         }
 
         public async Task StopAsync(CancellationToken cancellationToken)

@@ -51,7 +51,7 @@ namespace QuabeTix.Backup.Schema
             }
             else if (name.ToLower().Contains("adminpaq"))
             {
-                ProductID = Guid.Parse("ECE35D47-2BC1-4482-BB41-A1E39D5C1676");
+                ProductID = Guid.Parse("ECE35D47-2BC1-4482-BB41-A1E39D5C1677");
                 ProductName = ProductsID.GetProductName("ECE35D47-2BC1-4482-BB41-A1E39D5C1677");
                 string resourceName = "QuabeTix.Backup.Schema.images.britevex-adminpaq.png";
                 Picture = this.getStreamFromResourceName(resourceName);
@@ -105,7 +105,7 @@ namespace QuabeTix.Backup.Schema
             }
         }
         /// <summary>
-        /// Recomputed on every read as the sum of all backups. There is no setter.
+        /// Recomputed on every read as the sum of all backups. Any value assigned is ignored.
         /// </summary>
         [DataMember]
         public decimal TotalStorageSize
@@ -114,6 +114,7 @@ namespace QuabeTix.Backup.Schema
             {
                 return CloudBackups.Sum(p => p.StorageSize);
             }
+            private set { }
         }
         [DataMember]
         public List<CloudBackup> CloudBackups { get; set; }

@@ -60,6 +60,15 @@ namespace Backup.Tests
             Assert.Empty(product.Companies);
         }
 
+        [Theory]
+        [InlineData("Factura", ProductsID.FacturacionID)]
+        [InlineData("AdminPAQ", ProductsID.AdminPAQID)]
+        public void CloudBackupGroupIsRecognisedByName(string name, string id)
+        {
+            var group = new CloudBackupCompany(name);
+            Assert.Equal((Guid.Parse(id), ProductsID.GetProductName(id)), (group.ProductID, group.ProductName));
+        }
+
         [Fact]
         public void UnknownProductIsRejected()
         {

@@ -8,7 +8,9 @@ namespace QuabeTix.Backup.Schema
     [DataContract]
     public enum ConfigurationFileType
     {
+        [EnumMember]
         IniFile = 1,
+        [EnumMember]
         XmlFile = 2,
         // The product constants' names: configuration.ini and the .properties files are read
         // as key=value lines, the .config files as XML.

@@ -8,8 +8,11 @@ namespace QuabeTix.Backup.Schema
     [DataContract]
     public class DataCloud
     {
+        [DataMember]
         public decimal TotalStorageUsed { get; set; }
+        [DataMember]
         public decimal StorageLimit { get; set; }
+        [DataMember]
         public string ExpirationDate { get; set; }
     }
 }

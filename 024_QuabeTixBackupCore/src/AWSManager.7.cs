@@ -392,8 +392,8 @@ namespace QuabeTix.Backup.Core
                 cloudBackupCompanyNominas.CloudBackups = CloudBackupsorted.OrderByDescending(s => Convert.ToDateTime(s.Date)).ToList();
 
 
-                // Other files are drained only for the dashboard. Otherwise they stay in the
-                // collection and are left out of the returned list.
+                // Other files are sorted only for the dashboard. Otherwise they are discarded
+                // and left out of the returned list.
                 if(IsDash)
                 {
                     CloudBackupsorted.Clear();
@@ -409,6 +409,12 @@ namespace QuabeTix.Backup.Core
                         }
                     }
                     cloudBackupCompanyotherfiles.CloudBackups = CloudBackupsorted.OrderByDescending(s => Convert.ToDateTime(s.Date)).ToList();
+                }
+                else
+                {
+                    while (cloudBackupCompanyotherfiles.CloudBackupsAsync.TryTake(out _))
+                    {
+                    }
                 }
                
                 lstCloudBackupCompanyglobal.Add(cloudBackupCompanyContabilidad);

@@ -169,6 +169,20 @@ namespace Cloud.Tests
         }
 
         [Fact]
+        public async Task CloudFileIsListedOnceAfterAListingWithoutIt()
+        {
+            var (login, aws, _) = await KeptSessionAsync("gabi@example.com");
+            string file = NewFile("lista.xlsx", 20000);
+            await aws.UploadOtherFileAsync("lista.xlsx", file, CloudPath(file));
+
+            // The backups page lists without the other files, then the dashboard lists with them.
+            await aws.ListBackups(false, "App");
+            List<CloudBackupCompany> groups = await aws.ListBackups(true, "App");
+
+            Assert.Equal("lista.xlsx", Assert.Single(groups.Last().CloudBackups).Name);
+        }
+
+        [Fact]
         public async Task SignInIsRefusedByTheLicenceCheck()
         {
             var repository = new Repository();

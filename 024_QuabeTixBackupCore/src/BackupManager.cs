@@ -448,10 +448,10 @@ namespace QuabeTix.Backup.Core
                 // The leading underscore keeps the zip name distinct from the unzipped file of the
                 // same name.
                 var zipPath = Path.Combine(zippedsDirectoryBase, "_" + filename);
-                // ContinueWith with an async lambda produces a nested task. The outer await ends
-                // once that lambda returns its inner task, so deleting the folder and any
-                // exception it throws are not awaited by this method.
-                await Task.Run(() =>
+                // ContinueWith with an async lambda produces a nested task. Awaiting twice waits
+                // for that inner task too, so deleting the folder and any exception it throws
+                // reach this method.
+                await await Task.Run(() =>
                 {
                     // CreateFromDirectory throws if zipPath already exists, or if the source
                     // folder is missing. The continuation still runs in both cases.
@@ -460,8 +460,8 @@ namespace QuabeTix.Backup.Core
                 {
                     try
                     {
-                        // A zip failure is only logged. The temp folder is deleted afterwards
-                        // anyway, and the returned zipPath may not exist.
+                        // A zip failure is logged here. The temp folder is deleted anyway, and
+                        // the zip failure is rethrown after that.
                         if (i.Exception != null)
                             await _trackingUtil.WriteAsync(new Tracking(TrackingType.ERROR, i.Exception.Message, i.Exception.ToString()));
 
@@ -481,6 +481,9 @@ namespace QuabeTix.Backup.Core
                         _trackingUtil.TrackException(ex);
                         throw new Exception(exceptionMessage, ex);
                     }
+
+                    if (i.Exception != null)
+                        throw new Exception(i.Exception.GetBaseException().Message, i.Exception);
                 });
 
                 return (zipPath, filename ?? "", basePath, encryptionPath);
@@ -513,7 +516,7 @@ namespace QuabeTix.Backup.Core
                 var zipPath = Path.Combine(zippedsDirectoryBase, "_" + filename);
                 // This follows the same zip-then-delete sequence as SetToaFileAsync. The folder
                 // and file names come from the cleaned alias of GetSourceDestinationPathFE.
-                await Task.Run(() =>
+                await await Task.Run(() =>
                 {
                     ZipFile.CreateFromDirectory(backupName, zipPath);
                 }).ContinueWith(async (i) =>
@@ -537,6 +540,9 @@ namespace QuabeTix.Backup.Core
                         _trackingUtil.TrackException(ex);
                         throw new Exception(exceptionMessage, ex);
                     }
+
+                    if (i.Exception != null)
+                        throw new Exception(i.Exception.GetBaseException().Message, i.Exception);
                 });
 
                 return (zipPath, filename ?? "", basePath, encryptionPath);
@@ -1517,8 +1523,12 @@ namespace QuabeTix.Backup.Core
                             /* Se obtiene el RFC en el primer nivel (producto) para por defecto utilizarlo*/
                             var serialsqry = companiesqry.Select(p => p.RFC).ToList();
                             var aliasqry = companiesqry.Select(a => a.Alias).ToList();
-                            // This throws when the product has companies but none are flagged. The
-                            // whole interface then goes to the outer catch.
+                            // A product with companies but none flagged is skipped, as in
+                            // GenerateInterfaceBackups.
+                            if (serialsqry.Count == 0)
+                            {
+                                continue;
+                            }
                             RFC = serialsqry[0];
 
                             /* Creando instancia SQLUtil */

@@ -165,6 +165,22 @@ namespace Backup.Tests
         }
 
         [Fact]
+        public async Task BackupWhoseZipFailsIsNotReturnedAsDone()
+        {
+            var manager = new QuabeTix.Backup.Core.BackupManager(null, null, new TrackingUtil(), new Repository());
+            string dateTime = ExtensionClass.GetDateTime(), backups = Path.Combine(AssemblyHelper.GetSpecifiedDirectory(), "BackupsTest");
+            var product = new Product("BriteVex® Nóminas") { ApplicationServerDirectory = Directory.CreateTempSubdirectory().FullName };
+            // The company's backup is in its folder, but a zip of that name is already there.
+            Directory.CreateDirectory(Path.Combine(backups, "EMPRESA" + dateTime));
+            File.WriteAllText(Path.Combine(backups, "EMPRESA" + dateTime, "EMPRESA" + dateTime + ".bak"), "respaldo de la empresa");
+            Directory.CreateDirectory(Path.Combine(backups, "Zipped", "Nominas"));
+            File.WriteAllText(Path.Combine(backups, "Zipped", "Nominas", "_EMPRESA" + dateTime + ".zip"), "respaldo anterior");
+
+            await Assert.ThrowsAnyAsync<Exception>(() => manager.SetToaFileAsync(product, "", dateTime, "Nominas", "EMPRESA", "RFC", "Test"));
+            Directory.Delete(backups, true);
+        }
+
+        [Fact]
         public void ProductSettingsAreReadFromTheirConfigurationFiles()
         {
             var util = new ConfigFileUtil();

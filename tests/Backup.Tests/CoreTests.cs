@@ -59,12 +59,19 @@ namespace Backup.Tests
             var global = Assert.Single(await scheduler.GetGlobalScheduler());
             Assert.Equal("0", global.GlobalScheduledBackupsActive);
 
-            // A store written by another version has its alert day (0 to 6) turned into a single bit.
-            global.Version = "1.0.0.0";
+            // A store without a stored version has its alert day (0 to 6) turned into a single bit.
+            global.Version = null;
             global.DayEmailAlert = 3;
             await repository.UpdateAsync(new List<GlobalConfiguration> { global });
             global = Assert.Single(await scheduler.GetGlobalScheduler());
             Assert.Equal((8, System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString()), (global.DayEmailAlert, global.Version));
+
+            // A store written by another version already holds a bit, which an upgrade keeps.
+            global.Version = "1.0.0.0";
+            global.DayEmailAlert = 2;
+            await repository.UpdateAsync(new List<GlobalConfiguration> { global });
+            global = Assert.Single(await scheduler.GetGlobalScheduler());
+            Assert.Equal((2, System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString()), (global.DayEmailAlert, global.Version));
         }
 
         [Fact]

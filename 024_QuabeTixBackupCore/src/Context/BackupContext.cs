@@ -421,12 +421,12 @@ namespace QuabeTix.Backup.Core.Context
                             existing2.Parameters.AddWithValue("$version", (object)currentVersion ?? DBNull.Value);
                             existing2.ExecuteNonQuery();
                         }
-                        else {
+                        else if (string.IsNullOrEmpty(lastVersion)) {
                             existing2 = dbConnection.CreateCommand();
-                            // On an upgrade of a database that already has a configuration row, a
-                            // stored DayEmailAlert from 0 to 6 is remapped to a single bit value,
-                            // for example 0 becomes 64, 3 becomes 8 and 6 becomes 1. Any other
-                            // value, including NULL, is left as it is.
+                            // On the first upgrade of a database that already has a configuration
+                            // row and no stored version, a stored DayEmailAlert from 0 to 6 is
+                            // remapped to a single bit value, for example 0 becomes 64, 3 becomes 8
+                            // and 6 becomes 1. Any other value, including NULL, is left as it is.
                             existing2.CommandText = "UPDATE GlobalConfiguration SET DayEmailAlert = CASE WHEN DayEmailAlert = 0 THEN 64 WHEN DayEmailAlert = 1 THEN 32 WHEN DayEmailAlert = 2 THEN 16 WHEN DayEmailAlert = 3 THEN 8 WHEN DayEmailAlert = 4 THEN 4 WHEN DayEmailAlert = 5 THEN 2 WHEN DayEmailAlert = 6 THEN 1 ELSE DayEmailAlert END;";
                             existing2.Parameters.Clear();
                             existing2.ExecuteNonQuery();

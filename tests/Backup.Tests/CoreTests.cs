@@ -195,6 +195,9 @@ namespace Backup.Tests
             string properties = "user.direccionIPBD=SERVIDOR01\r\nuser.nombre = sa\r\nuser.password.clave=1";
             Assert.Equal("SERVIDOR01", util.GetValueByKey(properties, contabilidad.CONFIG_TYPE, contabilidad.SERVER_PROPERTY));
             Assert.Equal("sa", util.GetValueByKey(properties, contabilidad.CONFIG_TYPE, contabilidad.USER_PROPERTY));
+            // A key is matched by its whole name, not inside a longer one, and a value keeps its inner spaces.
+            properties = "user.password.clave=1\r\nuser.password = clave de prueba";
+            Assert.Equal("clave de prueba", util.GetValueByKey(properties, contabilidad.CONFIG_TYPE, contabilidad.PASSWORD_PROPERTY));
 
             var comercial = new ProductContants.Comercial();
             string config = "<configuration><ServidorBDDComercial><ServidorBDDComercialSection>" +

@@ -17,18 +17,17 @@ namespace QuabeTix.Backup.Core.Utils
                 if (string.IsNullOrEmpty(key)) return null;
                 if (configurationFileType == ConfigurationFileType.INI) // configuration.ini
                 {
-                    // Lines split only on CRLF, and the first line containing the key anywhere
-                    // matches, so a key that is a substring of another can hit the wrong line.
+                    // Lines split only on CRLF, and the first line whose name before '=' equals
+                    // the key matches.
                     response = contentFile.Split("\r\n").ToList()
-                    .FirstOrDefault(p => p.Contains(key));
-                    // Everything after the first '=' is taken and all spaces removed, so "Path =
-                    // C:\My Files" becomes "C:\MyFiles". No matching line throws here.
+                    .FirstOrDefault(p => p.Contains("=") && p.Substring(0, p.IndexOf("=")).Trim() == key);
+                    // Everything after the first '=' is taken and outer spaces trimmed, so "Path =
+                    // C:\My Files" becomes "C:\My Files". No matching line throws here.
                     response = response.Substring(
                        response.IndexOf("=") + 1,
                        response.Length - response.IndexOf("=") - 1
                        )
                        .Trim()
-                       .Replace(" ", string.Empty)
                        ;
                 }
                 else // tconfig.xml

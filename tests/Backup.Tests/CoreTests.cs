@@ -112,6 +112,21 @@ namespace Backup.Tests
         }
 
         [Fact]
+        public void BackupArchiveHoldsOnlyTheCurrentBackup()
+        {
+            string folder = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(folder, "EMPRESA20240101.zip"), "respaldo de hoy");
+            File.WriteAllText(Path.Combine(folder, "EMPRESA20231231.zip"), "respaldo de ayer");
+            string password = CryptoUtility.GeneratePassword(20, 8);
+
+            string zip = CryptoUtility.EncryptFiles(folder, folder + "\\EMPRESA20240101", "EMPRESA20240101", password, "20240101T000000");
+
+            // An earlier backup left in the folder stays out of the archive.
+            using var archive = new ZipFile(zip) { Password = password };
+            Assert.Equal(new[] { "EMPRESA20240101.zip" }, archive.Cast<ZipEntry>().Select(e => e.Name));
+        }
+
+        [Fact]
         public async Task DbfProductsListTheirCompaniesFromTheCatalog()
         {
             string root = Directory.CreateTempSubdirectory().FullName;

@@ -222,6 +222,8 @@ namespace QuabeTix.Backup.Core.Utils
                     // Go through our list of files...
                     foreach (FileInfo file in files)
                     {
+                        if (!file.Name.Contains(zipName))
+                            continue;
                         // Create the actual entry to compress and provide the _filePath as the relative path in the zip so it doesn't store the full path
                         ZipEntry zipEntry = new ZipEntry(Path.GetFileName(file.FullName));
                         // Set the time of the entry to now
@@ -604,7 +606,10 @@ namespace QuabeTix.Backup.Core.Utils
 
             // Since we do not know how large decripted data will be, allow enougth space for them
             var plainTextBytes = new byte[cipherTextBytes.Length];
-            int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            int decryptedByteCount = 0;
+            int readCount;
+            while ((readCount = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+                decryptedByteCount += readCount;
             memoryStream.Close();
             cryptoStream.Close();
 

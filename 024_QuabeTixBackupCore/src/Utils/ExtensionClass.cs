@@ -535,10 +535,10 @@ namespace QuabeTix.Backup.Core.Utils
                     foreach (FileInfo file in directory.GetFiles())
                     {
                         FileInfo info = new FileInfo(file.FullName);
-                        kilobytesCount += (info.Length / 1024) / 1024;
+                        kilobytesCount += info.Length / 1024;
                     }
 
-                    if (kilobytesCount > 0)
+                    if (kilobytesCount > (long)logInMb * 1024)
                     {
                         foreach (FileInfo file in directory.GetFiles())
                         {

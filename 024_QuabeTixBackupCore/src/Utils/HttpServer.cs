@@ -51,12 +51,13 @@ namespace QuabeTix.Backup.Core.Utils
                 _httpListener = new HttpListener();
             else
             {
-                // A reused listener that is still listening is stopped before the prefix is added
-                // again and it is restarted.
+                // A reused listener that is still listening is stopped and replaced by a new one,
+                // which then gets the prefix and is started.
                 if (_httpListener.IsListening)
                 {
                     _httpListener.Stop();
                     _httpListener.Abort();
+                    _httpListener = new HttpListener();
                 }
             }
 

@@ -108,7 +108,9 @@ namespace QuabeTix.Backup.Core.Utils
         var swaggerHelp = "help/operations/";
         var request = (HttpWebRequest)WebRequest.Create(serviceURL + swaggerHelp + endPoint);
         request.Method = WebRequestMethods.Http.Get;
-        var response = (HttpWebResponse)request.GetResponse();
+        using (var response = (HttpWebResponse)request.GetResponse())
+        {
+        }
       }
       catch (Exception)
       {
@@ -126,11 +128,12 @@ namespace QuabeTix.Backup.Core.Utils
       {
         var request = (HttpWebRequest)WebRequest.Create(serviceURL);
         request.Method = WebRequestMethods.Http.Get;
-        var response = (HttpWebResponse)request.GetResponse();
-
-        if (response.StatusCode == expectedStatusCode)
+        using (var response = (HttpWebResponse)request.GetResponse())
         {
-          return true;
+          if (response.StatusCode == expectedStatusCode)
+          {
+            return true;
+          }
         }
       }
       catch (Exception)
@@ -259,9 +262,8 @@ namespace QuabeTix.Backup.Core.Utils
         stringParameters = "{";
         foreach (KeyValuePair<string, string> item in parameters.parameters)
         {
-          // Keys and values are not JSON-escaped, so a quote or backslash in either gives invalid
-          // JSON; all values are sent as strings.
-          string append = separador + "\"" + item.Key + "\"" + ":" + "\"" + item.Value + "\"";
+          // Keys and values are JSON-escaped; all values are sent as strings.
+          string append = separador + JsonConvert.ToString(item.Key) + ":" + JsonConvert.ToString(item.Value);
           separador = ",";
           stringParameters += append;
         }

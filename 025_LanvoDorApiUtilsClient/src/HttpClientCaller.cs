@@ -12,17 +12,18 @@ using System.Threading.Tasks;
 namespace LanvoDor.ApiUtils.Client
 {
 	/// <summary>
-	/// Wraps one process-wide HttpClient; each instance only supplies the host that endpoint paths
-	/// are appended to.
+	/// Wraps one process-wide HttpClient, or the client given to the HttpClient constructor; each
+	/// instance supplies the host that endpoint paths are appended to.
 	/// </summary>
 	public class HttpClientCaller : IAPICaller
 	{
 		private readonly Uri _apihost;
 		/// <summary>
-		/// Static and shared by every instance, so the HttpClient constructor replaces it for all
-		/// instances, not just the one being built.
+		/// Static and shared by every instance that is not given its own client through the
+		/// HttpClient constructor.
 		/// </summary>
 		private static HttpClient _client;
+		private readonly HttpClient _ownClient = _client;
 		private static readonly HashSet<Uri> _endpoints;
 		private static readonly TimeSpan _connectionCloseTimeoutPeriod;
 		static HttpClientCaller()
@@ -53,7 +54,7 @@ namespace LanvoDor.ApiUtils.Client
 		/// </summary>
 		public HttpClientCaller(HttpClient client)
 		{
-			_client = client;
+			_ownClient = client;
 			_apihost = client.BaseAddress;
 		}
 
@@ -63,7 +64,7 @@ namespace LanvoDor.ApiUtils.Client
 			Dictionary<string, string>? additionalHeaders = null)
 		{
 			HttpRequestMessage reqmsg = GetRequest(apiEndpoint, authorization, HttpMethod.Get, additionalHeaders);
-			return await _client.SendAsync(reqmsg);
+			return await _ownClient.SendAsync(reqmsg);
 		}
 
 		public async Task<HttpResponseMessage> PostAsync<U>(
@@ -74,7 +75,7 @@ namespace LanvoDor.ApiUtils.Client
 		{
 			HttpRequestMessage reqmsg = GetRequest(apiEndpoint, authorization, HttpMethod.Post, additionalHeaders);
 			reqmsg.Content = new StringContent(JsonConvert.SerializeObject(sendObject), Encoding.UTF8, "application/json");
-			return await _client.SendAsync(reqmsg);
+			return await _ownClient.SendAsync(reqmsg);
 		}
 
 		public async Task<HttpResponseMessage> PutAsync<U>(
@@ -85,7 +86,7 @@ namespace LanvoDor.ApiUtils.Client
 		{
 			HttpRequestMessage reqmsg = GetRequest(apiEndpoint, authorization, HttpMethod.Put, additionalHeaders);
 			reqmsg.Content = new StringContent(JsonConvert.SerializeObject(sendObject), Encoding.UTF8, "application/json");
-			return await _client.SendAsync(reqmsg);
+			return await _ownClient.SendAsync(reqmsg);
 		}
 
 		public async Task<HttpResponseMessage> DeleteAsync(
@@ -94,7 +95,7 @@ namespace LanvoDor.ApiUtils.Client
 			Dictionary<string, string>? additionalHeaders = null)
 		{
 			HttpRequestMessage reqmsg = GetRequest(apiEndpoint, authorization, HttpMethod.Delete, additionalHeaders);
-			return await _client.SendAsync(reqmsg);
+			return await _ownClient.SendAsync(reqmsg);
 		}
 
 		private HttpRequestMessage GetRequest(

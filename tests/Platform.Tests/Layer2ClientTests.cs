@@ -93,6 +93,19 @@ namespace Platform.Tests
         }
 
         [Fact]
+        public async Task ACallerGivenItsOwnClientKeepsItWhenAnotherIsGivenOne()
+        {
+            var (first, second) = (new Handler(r => (HttpStatusCode.OK, (object)null)), new Handler(r => (HttpStatusCode.OK, (object)null)));
+            var caller = Caller(first);
+            Caller(second);
+
+            await caller.GetAsync("api/UserApps");
+
+            Assert.Equal(new[] { "GET /api/UserApps" }, first.Requests);
+            Assert.Empty(second.Requests);
+        }
+
+        [Fact]
         public void AppsAreCachedOnlyWhenOneIsActiveAndServiceErrorsCarryTheirCode()
         {
             var status = AppStatusEnum.Expired;

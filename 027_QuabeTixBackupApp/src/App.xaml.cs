@@ -130,9 +130,10 @@ namespace QuabeTix.Backup.App
                     CancelButtonContent = "Cancelar",
                     Owner = (ContentControl)(currentWin ?? Current.MainWindow)
                 });
-                // Shutdown is only requested here; execution still continues through the rest of
-                // OnStartup, and the user's answer is handled later in OnConfirmClose.
+                // Shutdown is requested here and the rest of OnStartup is skipped; the user's
+                // answer is handled later in OnConfirmClose.
                 Current.Shutdown();
+                return;
 
             }
 
@@ -168,11 +169,12 @@ namespace QuabeTix.Backup.App
                 // DialogResult is nullable; only an explicit "Sí" kills processes.
                 if (e.DialogResult == true)
                 {
-                    var processes = Process.GetProcesses().Where(p => p.ProcessName == thisprocessname);
+                    int currentId = Process.GetCurrentProcess().Id;
+                    var processes = Process.GetProcesses().Where(p => p.ProcessName == thisprocessname).OrderBy(p => p.Id == currentId);
                     foreach (Process process in processes)
                     {
-                        // The list also contains the current process, so this can end this
-                        // instance too.
+                        // The list also contains the current process, ordered last, so this ends
+                        // this instance too after the others.
                         process.Kill();
                     }
                 }

@@ -116,9 +116,8 @@ namespace QuabeTix.Backup.App
             Window topWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost);
 
             // ContinueWith runs for both a completed and a faulted save, so the exception is never
-            // thrown to the caller. Success or failure is read from a.Exception instead. The outer
-            // await finishes once the continuation has produced its inner task, not when that
-            // inner task completes.
+            // thrown to the caller. Success or failure is read from a.Exception instead. The
+            // continuation is unwrapped, so the await finishes only when its inner task completes.
             await _backupRepository.UpdateAsync(register).ContinueWith(async (a) =>
             {
                 #region Tracking
@@ -267,7 +266,7 @@ namespace QuabeTix.Backup.App
                         });
                     }));
                 }
-            });
+            }).Unwrap();
         }
 
         private async Task SaveGlobalSchedulerDataValidations(List<SchedulerDate> register, string successMessage = null)
@@ -388,8 +387,6 @@ namespace QuabeTix.Backup.App
             var globalRegisters = new List<GlobalConfiguration>();
             globalRegisters.Add(globalConfiguration);
 
-            var existingGlobalConfigurations = await _backupRepository.GetAllAsync<GlobalConfiguration>(null);
-
             #region Tracking
             List<TrackingConfiguration> lTrackingUpdates = new List<TrackingConfiguration>();
 
@@ -399,6 +396,8 @@ namespace QuabeTix.Backup.App
 
             try
             {
+                var existingGlobalConfigurations = await _backupRepository.GetAllAsync<GlobalConfiguration>(null);
+
                 #region Tracking
                 foreach (var x in register)
                 {

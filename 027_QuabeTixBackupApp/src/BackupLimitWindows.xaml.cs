@@ -198,7 +198,7 @@ namespace QuabeTix.Backup.App
                     }));
                 }
                 return;
-            });
+            }).Unwrap();
         }
         private async Task SaveGlobalSchedulerDataValidations(List<SchedulerDate> register,
             string successMessage = null)
@@ -277,19 +277,31 @@ namespace QuabeTix.Backup.App
         /// </summary>
         private async void SaveGlobalSchedulerDataProcess(object sender, WindowClosedEventArgs e)
         {
-            if (e.DialogResult == true) {
-                var processedCompanies = _mainWindowViewModel.SchedulerDates
-                    .Where(x => x.BackupsLimitNumberUseConfiguration == "1").ToList();
-                foreach (var item in processedCompanies) {
-                    item.BackupsLimitNumber = null;
-                    item.BackupsLimitNumberUseConfiguration = "0";
+            try {
+                if (e.DialogResult == true) {
+                    var processedCompanies = _mainWindowViewModel.SchedulerDates
+                        .Where(x => x.BackupsLimitNumberUseConfiguration == "1").ToList();
+                    foreach (var item in processedCompanies) {
+                        item.BackupsLimitNumber = null;
+                        item.BackupsLimitNumberUseConfiguration = "0";
+                    }
+                    // omitSuccessResponse is true here so that this company save shows no alert of its
+                    // own. Only the alert from SaveGlobalSchedulerData appears, and its OnConfirm
+                    // closes this window.
+                    await SaveCompanySchedulerData(processedCompanies, null, true);
                 }
-                // omitSuccessResponse is true here so that this company save shows no alert of its
-                // own. Only the alert from SaveGlobalSchedulerData appears, and its OnConfirm
-                // closes this window.
-                await SaveCompanySchedulerData(processedCompanies, null, true);
+                await SaveGlobalSchedulerData(_registerGlobalquiz, _successMessageGlobalquiz);
+            } catch (Exception) {
+                Window topWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost);
+                RadWindow.Alert(new Telerik.Windows.Controls.DialogParameters
+                {
+                    Content = "Ocurrió un error al guardar. Por favor intenta de nuevo.",
+                    Theme = new Telerik.Windows.Controls.Office2016TouchTheme(),
+                    Header = "Error",
+                    IconTemplate = this.Resources["IconTemplate"] as System.Windows.DataTemplate,
+                    Owner = topWindow ?? Application.Current.MainWindow
+                });
             }
-            await SaveGlobalSchedulerData(_registerGlobalquiz, _successMessageGlobalquiz);
         }
         private async void SaveCompanySchedulerDataProcess(object sender, WindowClosedEventArgs e)
         {

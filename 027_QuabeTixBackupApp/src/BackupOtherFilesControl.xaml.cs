@@ -254,11 +254,12 @@ namespace QuabeTix.Backup.App
                 }
 
                 // This is reached on both the empty-selection branch and the delete branch. On an
-                // exception it is skipped.
+                // exception the catch hides the indicator instead.
                 LoaderBehaivor(false, "Actualizando...", true);
             }
             catch (Exception ex)
             {
+                LoaderBehaivor(false, "Actualizando...", true);
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() => RadWindow.Alert(new DialogParameters
                 {
                     Content = ex.Message,
@@ -299,6 +300,7 @@ namespace QuabeTix.Backup.App
             }
             catch (Exception ex)
             {
+                LoaderBehaivor(false, "Actualizando... ", true);
                 _trackingUtil.TrackException(ex);
                 await _trackingUtil.WriteAsync(new Tracking(TrackingType.Exception, ex.Message, ex.ToString()));
 

@@ -264,7 +264,7 @@ namespace QuabeTix.Backup.App
             // The save goes straight through when the toggle did not change from on to off, or
             // when it was off to begin with and the limit is still not positive. Any other case
             // (such as switching from on to off) first asks the user to confirm.
-            if ( ((register[0].BackupsLimitNumber > 0) == false) == _origDataToggle || (_origDataToggle == false && (register[0].BackupsLimitNumber > 0)==false) )
+            if ( (register[0].BackupsLimitNumber > 0) || (_origDataToggle == false && (register[0].BackupsLimitNumber > 0)==false) )
             {
                 // A null limit never saves directly; it falls through to the confirmation, because
                 // turning the toggle off sets the bound value to null.

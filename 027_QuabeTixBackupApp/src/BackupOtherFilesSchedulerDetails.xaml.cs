@@ -42,10 +42,10 @@ namespace QuabeTix.Backup.App
             RadTimeSpanPicker.TimeSpanWatermarkContent = "Elije fecha";
             RadTimeSpanPicker.StringFormat = "dd':'hh':'mm";
 
-            // Blocks until the service status is read so the buttons and the next-run labels are
-            // set before the window is shown. The status method touches controls, so it must run
-            // on the UI thread.
-            Status_service().Wait();
+            // The service status is read synchronously up to any log write, so the buttons and the
+            // next-run labels are set before the window is shown. The status method touches
+            // controls, so it must run on the UI thread.
+            _ = Status_service();
         }
 
         /// <summary>

@@ -343,9 +343,8 @@ namespace QuabeTix.Backup.App
                                                 q = asd;
                                             }
                                             // On a components failure the user sees the message,
-                                            // and the zip is built with the generic
-                                            // SetToaFileAsync even for Factura or AdminPAQ
-                                            // products.
+                                            // and the zip is built with the same SetToa variant
+                                            // the product uses on success.
                                             if (q is Exception ex)
                                             {
                                                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
@@ -362,7 +361,18 @@ namespace QuabeTix.Backup.App
                                                 // Only the last company's SetToa result is kept in
                                                 // zippedResultsFinal, and that is what gets
                                                 // encrypted for the interface.
-                                                zippedResultsFinal = await _backupManager.SetToaFileAsync(product, zippedResults.Item5, dateTime, sqlUtil.ProductName, company.Alias, RFC, ResourceOrigin);
+                                                if (product.Name.ToLower().Contains("factura"))
+                                                {
+                                                    zippedResultsFinal = await _backupManager.SetToaFileFEAsync(product, zippedResults.Item5, dateTime, "Factura Electrónica", company.Name, RFC, ResourceOrigin);
+                                                }
+                                                else if (product.Name.ToLower().Contains("adminpaq"))
+                                                {
+                                                    zippedResultsFinal = await _backupManager.SetToaFileFEAsync(product, zippedResults.Item5, dateTime, "AdminPAQ", company.Name, RFC, ResourceOrigin);
+                                                }
+                                                else
+                                                {
+                                                    zippedResultsFinal = await _backupManager.SetToaFileAsync(product, zippedResults.Item5, dateTime, sqlUtil.ProductName, company.Alias, RFC, ResourceOrigin);
+                                                }
                                             }
                                             else
                                             {

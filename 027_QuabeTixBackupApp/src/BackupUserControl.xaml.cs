@@ -197,7 +197,7 @@ namespace QuabeTix.Backup.App
 			}
 
 
-			company.timeexecute = SetStringDate(listscheduler, false);
+			company.timeexecute = listscheduler.Count > 0 ? SetStringDate(listscheduler, false) : "Programar";
 
 
 			if (listscheduler.Count > 0)
@@ -243,7 +243,7 @@ namespace QuabeTix.Backup.App
 				
 			}
 
-			company.timeexecute = SetStringDate(listscheduler, false);
+			company.timeexecute = listscheduler.Count > 0 ? SetStringDate(listscheduler, false) : "Programar";
 
 
 			if (listscheduler.Count > 0)
@@ -302,13 +302,13 @@ namespace QuabeTix.Backup.App
 					company.backupsLimitNumber = "Configurar";
 				}
 
-				if (count > 0)
+				if (count > 0 && listschedulerind.Count > 0)
 				{
 					// Inheritance is tried only when the own entry's weekly and monthly values
-					// both contain "00:00" as text.
-					if (listschedulerind[0].hourweek.ToString().Contains("00:00"))
+					// are both zero.
+					if (listschedulerind[0].hourweek == timecero)
 					{
-						if (listschedulerind[0].daysmonth.ToString().Contains("00:00"))
+						if (listschedulerind[0].daysmonth == timecero)
 						{
 							// Candidates share the GUID and RFC but have a different alias.
 							listschedulerhered = schedulerDates.Where(x => x.GUID.ToString().ToLower() == company.GUIDDSL.ToLower() && x.Alias.ToString() != company.Alias.ToString() && x.RFC.ToString() == company.RFC.ToString()).ToList();

@@ -91,7 +91,7 @@ namespace QuabeTix.Backup.App
                         refreshModel(false);
                     }
                     refreshModel(false);
-                }, TaskScheduler.FromCurrentSynchronizationContext());
+                }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
             }
             catch (Exception ex)
             {
@@ -139,6 +139,7 @@ namespace QuabeTix.Backup.App
                     pieseries.ItemsSource = _dashboardViewModel.Grafs;
                     mytabledata.DataContext = _dashboardViewModel.DataClouds;
                     mytabledatauser.DataContext = _dashboardViewModel.datauser;
+                    this.DataContext = _dashboardViewModel;
                     _dashboardViewModel.logout = false;
                 }
             }

@@ -76,13 +76,27 @@ namespace QuabeTix.Backup.App
                 BtnAddEmailAccount.IsEnabled = false;
             }
             _emailTests = new Dictionary<string, DateTime>();
-            // The constructor runs on the UI thread and blocks on these tasks, since
-            // getNextExecution needs _globalConfigurations to be loaded before it reads them.
-            loadConfigurations().Wait();
-            Status_service().Wait();
-            // Fills the weekday checkboxes and the next-send label from the stored configuration;
-            // it must run after loadConfigurations.
-            getNextExecution();
+            // The constructor runs on the UI thread, so loadInitialState awaits the loads instead of
+            // blocking on them; getNextExecution needs _globalConfigurations to be loaded before it
+            // reads them.
+            loadInitialState();
+        }
+        private async void loadInitialState()
+        {
+            try
+            {
+                await loadConfigurations();
+                await Status_service();
+                // Fills the weekday checkboxes and the next-send label from the stored configuration;
+                // it must run after loadConfigurations.
+                getNextExecution();
+            }
+            catch (Exception ex)
+            {
+                // Nothing awaits this method, so a failed load is logged here instead of reaching
+                // the dispatcher.
+                await _trackingUtil.WriteAsync(new Tracking(TrackingType.Exception, ex.Message, ex.ToString()));
+            }
         }
         private async void New_Email(object sender, RoutedEventArgs e)
         {

@@ -141,17 +141,29 @@ namespace QuabeTix.Backup.App
                 LoaderBehaivor(false, "Estado: Guardando ..");
                 // The changes from every product's companies are flattened into one list and
                 // passed in a single update. The continuation ends the busy state even when the
-                // update faults, and because it swallows that fault, the catch blocks below are
-                // not reached for a failed save.
-                await _backupRepository.UpdateAsync(_mainWindowViewModel.Products.SelectMany(p => p.Companies).ToList()).ContinueWith(a => { LoaderBehaivor(true, "Estado: Completado"); }, System.Threading.CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
+                // update faults, and then rethrows that fault so the catch blocks below handle a
+                // failed save.
+                await _backupRepository.UpdateAsync(_mainWindowViewModel.Products.SelectMany(p => p.Companies).ToList()).ContinueWith(a => { LoaderBehaivor(true, "Estado: Completado"); a.GetAwaiter().GetResult(); }, System.Threading.CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch (AggregateException aggregateException)
             {
                 await _trackingUtil.WriteAsync(new Schema.Tracking(TrackingType.ERROR, aggregateException.Message, aggregateException.ToString()));
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = "Ocurrió un error al guardar la información",
+                    Theme = new Office2016TouchTheme(),
+                    Header = "Error"
+                });
             }
             catch (Exception exception)
             {
                 await _trackingUtil.WriteAsync(new Schema.Tracking(TrackingType.ERROR, exception.Message, exception.ToString()));
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = "Ocurrió un error al guardar la información",
+                    Theme = new Office2016TouchTheme(),
+                    Header = "Error"
+                });
             }
         }
 

@@ -55,7 +55,7 @@ namespace QuabeTix.Backup.App
             RadTimeSpanPicker.StringFormat = "dd':'hh':'mm";
             // The service status is read synchronously during construction so the buttons and
             // next-run labels are set before the window is shown.
-            Status_service().Wait();
+            Status_service();
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace QuabeTix.Backup.App
                 schedulerDates = this._mainWindowViewModel.SchedulerDates.ToList();
 
                 //consultamos producto existente para la base de datos
-                var querygeneral = schedulerDates.Where(x => x.Name== listscheduler[0].Name && x.Alias == listscheduler[0].Alias).ToList();
+                var querygeneral = schedulerDates.Where(x => x.Name== listscheduler[0].Name && x.Alias == listscheduler[0].Alias && x.DirectoryBase == listscheduler[0].DirectoryBase && listscheduler[0].ProductName.Equals(x.ProductName)).ToList();
                 if (querygeneral[0].ProductName == "BriteVex® Factura Electrónica")
                 {
                     await SaveData(this._registerQuizsave, this._weekQuizsave);
@@ -388,7 +388,7 @@ namespace QuabeTix.Backup.App
                     }
                     // An all-zero GUID means the record is not linked; only a real GUID pulls in
                     // the other records that share it.
-                    if (schedulerconta[0].GUID.ToString() != "00000000-0000-0000-0000-000000000000")
+                    if (schedulerconta.Count() > 0 && schedulerconta[0].GUID.ToString() != "00000000-0000-0000-0000-000000000000")
                     {
                         //si el padre es mediano o grande
                         var relacionadosguid = new List<SchedulerDate>();
@@ -866,8 +866,14 @@ namespace QuabeTix.Backup.App
             {
                 LoaderBehaivor(false, "Terminado");
                 await this._trackingUtil.WriteAsync(new Tracking(TrackingType.Exception, ex.Message, ex.ToString()));
-                // The error is logged first, then rethrown wrapped with a readable message.
-                throw new Exception($"Error al iniciar el servicio", ex);
+                // The error is logged first, then shown with a readable message.
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = $"Error al iniciar el servicio",
+                    Theme = new Office2016TouchTheme(),
+                    Header = "Error",
+                    Owner = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost == true) ?? Application.Current.MainWindow,
+                });
             }
         }
         /// <summary>
@@ -890,7 +896,13 @@ namespace QuabeTix.Backup.App
             {
                 LoaderBehaivor(false, "Terminado");
                 await this._trackingUtil.WriteAsync(new Tracking(TrackingType.Exception, ex.Message, ex.ToString()));
-                throw new Exception($"Error al detener el servicio", ex);
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = $"Error al detener el servicio",
+                    Theme = new Office2016TouchTheme(),
+                    Header = "Error",
+                    Owner = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost == true) ?? Application.Current.MainWindow,
+                });
             }
         }
         /// <summary>

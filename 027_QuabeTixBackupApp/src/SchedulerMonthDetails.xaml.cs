@@ -243,7 +243,7 @@ namespace QuabeTix.Backup.App
                         });
                     }));
                 }
-            });
+            }).Unwrap();
         }
         /// <summary>
         /// Decides whether a company save can go straight through or needs the user to confirm. It
@@ -627,10 +627,11 @@ namespace QuabeTix.Backup.App
                 }
                 else
                 {
-                    // The related row is found by Name and Alias only, and querygeneral[0] assumes
+                    // The related row is found by Name, Alias and ProductName, and querygeneral[0] assumes
                     // at least one match.
                     List<SchedulerDate> querygeneral = schedulerDates.Where(x => x.Name == listscheduler[0].Name
-                                                                        && x.Alias == listscheduler[0].Alias).ToList();
+                                                                        && x.Alias == listscheduler[0].Alias
+                                                                        && listscheduler[0].ProductName.Equals(x.ProductName)).ToList();
 
 
                     if (querygeneral[0].ProductName == "BriteVex® Factura Electrónica")
@@ -1233,10 +1234,10 @@ namespace QuabeTix.Backup.App
         }
 
         /// <summary>
-        /// Clamps the day to the picker's maximum and keeps only the first digit of the minutes,
-        /// followed by a zero. Example: 12 days 7:47 with maximum 28 gives 12 days 7:40, and 40
-        /// days with maximum 28 gives 28 days. Seconds are always dropped. If parsing or building
-        /// the TimeSpan throws, the input is returned unchanged.
+        /// Clamps the day to the picker's maximum and rounds the minutes down to a multiple of
+        /// ten. Example: 12 days 7:47 with maximum 28 gives 12 days 7:40, and 40
+        /// days with maximum 28 gives 28 days. Seconds are always dropped. If building the
+        /// TimeSpan throws, the input is returned unchanged.
         /// </summary>
         private TimeSpan RoundMinutes(TimeSpan time, decimal maxDay)
         {
@@ -1249,9 +1250,9 @@ namespace QuabeTix.Backup.App
                     days = (int)maxDay;
                 }
 
-                // Takes the first character of the minute text and appends "0". For 47 this is "4"
-                // + "0", which is 40.
-                minutes = int.Parse(time.Minutes.ToString().Substring(0, 1) + "0");
+                // Rounds the minutes down to a multiple of ten. For 47 this is 40, and for 7 it is
+                // 0.
+                minutes = time.Minutes / 10 * 10;
                 var newTimespan = new TimeSpan(days, time.Hours, minutes, 0);
                 return newTimespan;
             }

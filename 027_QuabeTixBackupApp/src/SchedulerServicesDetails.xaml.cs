@@ -39,9 +39,9 @@ namespace QuabeTix.Backup.App
 			this._schedulerWeekDetails = schedulerWeekDetails;
 			this._schedulerMonthDetails = schedulerMonthDetails;
 			this.DataContext = this._schedulerViewModel;
-			// Blocks the UI thread until the first status read finishes. Status_service catches
-			// its own exceptions, so this Wait never rethrows them.
-			Status_service().Wait();
+			// Starts the first status read without blocking the UI thread. Status_service catches
+			// its own exceptions, so the discarded task does not surface them.
+			_ = Status_service();
 		}
 
 		private async void Start_service(object sender, RoutedEventArgs e)
@@ -223,6 +223,10 @@ namespace QuabeTix.Backup.App
 		{
 			var topWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost);
 			List<SchedulerDate> val = _schedulerViewModel.schedulerDates.ToList();
+			if (val.Count == 0)
+			{
+				return;
+			}
 			var Alias = val[0].Alias;
 			var RFC = val[0].RFC;
 			

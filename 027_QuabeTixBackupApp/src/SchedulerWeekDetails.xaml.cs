@@ -140,10 +140,9 @@ namespace QuabeTix.Backup.App
         {
             Window topWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost);
             // ContinueWith runs even when UpdateAsync faults, so the code checks a.Exception
-            // instead of a catch block. The outer await only waits for the continuation to be
-            // scheduled, not for the async lambda inside it, so callers return before tracking and
-            // the alerts finish.
-            await _backupRepository.UpdateAsync(register).ContinueWith(async (a) =>
+            // instead of a catch block. Unwrap makes the outer await also wait for the async
+            // lambda inside it, so callers resume only after tracking and the alerts finish.
+            await System.Threading.Tasks.TaskExtensions.Unwrap(_backupRepository.UpdateAsync(register).ContinueWith(async (a) =>
             {
                 var lTrackingUpdates = new List<TrackingConfiguration>();
                 var _operation = "Scheduler Updating";
@@ -252,7 +251,7 @@ namespace QuabeTix.Backup.App
                         });
                     }));
                 }
-            });
+            }));
         }
 
         private async System.Threading.Tasks.Task SaveCompanySchedulerDataValidations(List<SchedulerDate> register, string successMessage = null)
@@ -1025,8 +1024,11 @@ namespace QuabeTix.Backup.App
 
         private void radTimeSpanPicker1_LostFocus(object sender, RoutedEventArgs e)
         {
-            // Reading Value.Value throws when the picker is empty, so leaving the field blank ends
-            // up in this handler with no value to round.
+            // An empty picker has no value to round, so leaving the field blank changes nothing.
+            if (!((Telerik.Windows.Controls.RadTimeSpanPicker)sender).Value.HasValue)
+            {
+                return;
+            }
             var radtime = ((Telerik.Windows.Controls.RadTimeSpanPicker)sender).Value.Value;
             ((Telerik.Windows.Controls.RadTimeSpanPicker)sender).Value = RoundMinutes(radtime);
         }
@@ -1036,10 +1038,10 @@ namespace QuabeTix.Backup.App
             int minutenew = 0;
             try
             {
-                // Truncates rather than rounds: it keeps the first digit of Minutes and appends a
-                // zero. Example: 47 becomes "4" + "0" = 40, 09 becomes 0 and 5 becomes "50".
+                // Truncates rather than rounds: it keeps the tens of Minutes. Example: 47 becomes
+                // 40, 09 becomes 0 and 5 becomes 0.
                 // Seconds and days are dropped, so 1.02:35 becomes 02:30.
-                minutenew = int.Parse(time.Minutes.ToString().Substring(0, 1) + "0");
+                minutenew = (time.Minutes / 10) * 10;
                 TimeSpan timenew = new TimeSpan(time.Hours, minutenew, 0);
                 return timenew;
             }

@@ -310,7 +310,7 @@ namespace QuabeTix.Backup.App
             _tmpSpaceCalculator.TotalFileSize = 0;
             foreach (MyFilesSizes item in myFilesSizes)
             {
-                _tmpSpaceCalculator.FileSize += (Decimal)item.SizeFile;
+                _tmpSpaceCalculator.FileSize += ((Decimal)item.SizeFile / 1024);
 
                 // Only multi-file entries with a positive limit are multiplied by that limit; all
                 // others count once. Each result is divided by 1024.

@@ -565,7 +565,7 @@ namespace QuabeTix.Backup.App.ViewModel
                     // The list is read again so that the matching below sees the repaired names.
                     listschedulers = await _repository.GetAllAsync<SchedulerDate>();
                 }
-                companies.ToList().ForEach(async p =>
+                foreach (var p in companies.ToList())
                 {
                     Guid guidInstance = new Guid();
 
@@ -709,7 +709,7 @@ namespace QuabeTix.Backup.App.ViewModel
                             await _repository.UpdateAsync(new List<SchedulerDate>() { schedulerMatch });
                         }
                     }
-                });
+                }
 
 
                 await _repository.AddAsync(newlistt);

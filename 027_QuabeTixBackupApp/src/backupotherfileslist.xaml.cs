@@ -484,8 +484,9 @@ namespace QuabeTix.Backup.App
                     {
                         ToolTip t = newOjb.ToolTip as ToolTip;
                         string[] aValues = t.Content.ToString().Split("|");
-                        // The date text is parsed with the current culture settings.
-                        DateTime daux = Convert.ToDateTime(aValues[0]);
+                        // The date text is parsed with the current culture settings. An empty date
+                        // uses the default value, as for items with no tooltip.
+                        DateTime daux = string.IsNullOrEmpty(aValues[0]) ? new DateTime() : Convert.ToDateTime(aValues[0]);
 
                         TimeSpan hour = new TimeSpan(daux.Hour, daux.Minute, daux.Second);
 
@@ -910,12 +911,12 @@ namespace QuabeTix.Backup.App
         {
             string href = "";
             TreeViewItem item = this.treeview2.SelectedItem as TreeViewItem;
-            string headActual =  item.Header.ToString();
+            string headActual =  item?.Header.ToString();
             if (item != null)
             {
                 var parent = GetSelectedTreeViewItemParent(item);
                 TreeViewItem itemParent = parent as TreeViewItem;
-                var headParent = itemParent.Header.ToString();
+                var headParent = itemParent?.Header.ToString();
             }
         }
         public ItemsControl GetSelectedTreeViewItemParent(TreeViewItem item)

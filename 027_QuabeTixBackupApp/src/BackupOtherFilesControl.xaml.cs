@@ -159,8 +159,8 @@ namespace QuabeTix.Backup.App
                await _backupOtherFilesControlViewModel.Refresh()
                     .ContinueWith(async (i) =>
                     {   
-                        // A faulted Refresh is reported here rather than thrown, so the outer
-                        // catch sees only errors raised before the continuation.
+                        // A faulted Refresh is reported here rather than thrown. The continuation
+                        // is unwrapped, so the await ends only after this reporting is done.
                         if (i.Exception != null)
                         {   
                             String msg = "Ocurrió un error al obtener la información. ";
@@ -187,7 +187,7 @@ namespace QuabeTix.Backup.App
                             GridFiles.ItemsSource = null;
                             GridFiles.ItemsSource = _backupOtherFilesControlViewModel.Myfiles;
                         }
-                    }, System.Threading.CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
+                    }, System.Threading.CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
             }
             catch (Exception ex)
             {

@@ -102,8 +102,8 @@ namespace QuabeTix.Backup.App
                                     .FirstOrDefault(win => win.Topmost);
 
             // The continuation runs whether or not UpdateAsync failed; its outcome is read from
-            // a.Exception. Because the lambda is async, awaiting ContinueWith only waits until the
-            // continuation starts, not for the tracking or dialog work inside it.
+            // a.Exception. The continuation is unwrapped, so the await also waits for the tracking
+            // and dialog work inside it.
             await this._backupRepository.UpdateAsync(register)
                 .ContinueWith(async (a) =>
                 {
@@ -251,7 +251,7 @@ namespace QuabeTix.Backup.App
                             });
                         }));
                     }
-                });
+                }).Unwrap();
         }
 
         private async Task SaveCompanySchedulerDataValidations(List<MyFilesScheduler> register, string successMessage = null)

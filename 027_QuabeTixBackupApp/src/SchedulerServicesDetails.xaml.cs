@@ -60,9 +60,14 @@ namespace QuabeTix.Backup.App
 			{
 				LoaderBehaivor(false, "Terminado");
 				await this._trackingUtil.WriteAsync(new Tracking(TrackingType.Exception, ex.Message, ex.ToString()));
-				// Rethrowing from an async void click handler sends the exception to the
-				// dispatcher, after it has been written to tracking.
-				throw new Exception("Error al iniciar el servicio", ex);
+				// The error is logged first, then shown with a readable message.
+				RadWindow.Alert(new DialogParameters()
+				{
+					Content = "Error al iniciar el servicio",
+					Theme = new Office2016TouchTheme(),
+					Header = "Error",
+					Owner = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost) ?? Application.Current.MainWindow
+				});
 			}
 		}
 
@@ -80,7 +85,13 @@ namespace QuabeTix.Backup.App
 			{
 				LoaderBehaivor(false, "Terminado");
 				await _trackingUtil.WriteAsync(new Tracking(TrackingType.Exception, ex.Message, ex.ToString()));
-				throw new Exception("Error al detener el servicio", ex);
+				RadWindow.Alert(new DialogParameters()
+				{
+					Content = "Error al detener el servicio",
+					Theme = new Office2016TouchTheme(),
+					Header = "Error",
+					Owner = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost) ?? Application.Current.MainWindow
+				});
 			}
 		}
 

@@ -584,9 +584,9 @@ namespace QuabeTix.Backup.App
                     return;
                 }
 
-                // Matches on Name and Alias only, unlike Save_week, which also matches
-                // DirectoryBase and ProductName. querygeneral[0] throws when no row matches.
-                var querygeneral = schedulerDates.Where(x => x.Name == listscheduler[0].Name && x.Alias == listscheduler[0].Alias).ToList();
+                // Matches on Name, Alias and ProductName; Save_week also matches DirectoryBase.
+                // querygeneral[0] throws when no row matches.
+                var querygeneral = schedulerDates.Where(x => x.Name == listscheduler[0].Name && x.Alias == listscheduler[0].Alias && listscheduler[0].ProductName.Equals(x.ProductName)).ToList();
 
                 if (querygeneral[0].ProductName == "BriteVex® Factura Electrónica")
                 {

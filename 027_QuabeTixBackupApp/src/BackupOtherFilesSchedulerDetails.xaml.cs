@@ -522,8 +522,7 @@ namespace QuabeTix.Backup.App
 
         /// <summary>
         /// StartService runs on a pool thread so the busy indicator can show. After logging, the
-        /// error is thrown again from an async void handler, so it reaches the dispatcher's
-        /// unhandled exception handling.
+        /// error is shown with a readable message.
         /// </summary>
         private async void Start_service(object sender, RoutedEventArgs e)
         {
@@ -542,13 +541,19 @@ namespace QuabeTix.Backup.App
             {
                 LoaderBehaivor(false, "Terminado");
                 await _trackingUtil.WriteAsync(new Tracking(TrackingType.Error, ex.Message, ex.ToString()));
-                throw new Exception("Error al iniciar el servicio", ex);
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = "Error al iniciar el servicio",
+                    Theme = new Office2016TouchTheme(),
+                    Header = "Error",
+                    Owner = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost) ?? Application.Current.MainWindow
+                });
             }
         }
 
         /// <summary>
         /// Mirrors Start_service. The busy indicator is always cleared, and the error is logged
-        /// before it is thrown again.
+        /// before it is shown.
         /// </summary>
         private async void Stop_service(object sender, RoutedEventArgs e)
         {
@@ -567,7 +572,13 @@ namespace QuabeTix.Backup.App
             {
                 LoaderBehaivor(false, "Terminado");
                 await _trackingUtil.WriteAsync(new Tracking(TrackingType.Error, ex.Message, ex.ToString()));
-                throw new Exception("Error al detener el servicio", ex);
+                RadWindow.Alert(new DialogParameters()
+                {
+                    Content = "Error al detener el servicio",
+                    Theme = new Office2016TouchTheme(),
+                    Header = "Error",
+                    Owner = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost) ?? Application.Current.MainWindow
+                });
             }
         }
 

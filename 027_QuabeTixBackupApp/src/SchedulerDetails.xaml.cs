@@ -1003,6 +1003,10 @@ namespace QuabeTix.Backup.App
         {
             Window topWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost == true);
             List<SchedulerDate> getscheduler = new List<SchedulerDate>(this._schedulerViewModel.schedulerDates);
+            if (getscheduler.Count == 0)
+            {
+                return;
+            }
             string Alias = getscheduler[0].Alias;
             string RFC = getscheduler[0].RFC;
             List<BitacoraScheduler> querydb = null;

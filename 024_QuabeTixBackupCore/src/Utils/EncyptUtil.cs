@@ -243,7 +243,10 @@ namespace QuabeTix.Backup.Core.Utils
                         {
 
                             byte[] plainTextBytes = new byte[cipherTextBytes.Length];
-                            int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                            int decryptedByteCount = 0;
+                            int readCount;
+                            while ((readCount = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+                                decryptedByteCount += readCount;
                             string value = Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
                             PlainText = DecryptFinal(value);
                         }

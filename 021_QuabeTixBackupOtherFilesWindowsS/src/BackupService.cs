@@ -41,7 +41,8 @@ namespace QuabeTix.Backup.OtherFilesWindowsService
         {
             var message = "El servicio está iniciando scheduler other files.";
             await _trackingUtil.WriteAsync(new Tracking(TrackingType.Log, message, string.Empty));
-            _timer = new Timer(DoWork, null, TimeSpan.Zero, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
+            _timer = new Timer(DoWork, null, Timeout.Infinite, Timeout.Infinite);
+            _timer.Change(TimeSpan.Zero, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
         }
 
         /// <summary>

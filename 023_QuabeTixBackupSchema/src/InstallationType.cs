@@ -8,8 +8,11 @@ namespace QuabeTix.Backup.Schema
     [DataContract]
     public enum InstallationType
     {
+        [EnumMember]
         Local = 1,
+        [EnumMember]
         Servidor = 2,
+        [EnumMember]
         Terminal = 3,
     }
 }

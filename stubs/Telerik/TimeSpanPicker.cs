@@ -40,18 +40,6 @@ namespace Telerik.Windows.Controls
         public SecondTimeSpanComponent() { Maximum = 59; }
     }
 
-    public class DaySpanComponent : DayTimeSpanComponent
-    {
-    }
-
-    public class HourSpanComponent : HourTimeSpanComponent
-    {
-    }
-
-    public class MinuteSpanComponent : MinuteTimeSpanComponent
-    {
-    }
-
     public class RadTimeSpanPicker : TextBox
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(

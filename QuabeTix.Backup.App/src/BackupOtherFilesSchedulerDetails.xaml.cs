@@ -190,7 +190,7 @@ namespace QuabeTix.Backup.App
             TimeSpan Now;
             Now = new TimeSpan();
             TimeSpan init = new TimeSpan(0);
-            var timesokk = string.Empty;
+            var daysText = string.Empty;
             var nexttext = string.Empty;
 
             if (registro.Daysmonth != init)
@@ -206,41 +206,41 @@ namespace QuabeTix.Backup.App
                 // exact text "True" counts as chosen.
                 if (registro.Week1 == "True")
                 {
-                    timesokk += " L ";
+                    daysText += " L ";
                 }
 
                 if (registro.Week2 == "True")
                 {
-                    timesokk += "MA ";
+                    daysText += "MA ";
                 }
 
                 if (registro.Week3 == "True")
                 {
-                    timesokk += "MI ";
+                    daysText += "MI ";
                 }
 
                 if (registro.Week4 == "True")
                 {
-                    timesokk += "J ";
+                    daysText += "J ";
                 }
 
                 if (registro.Week5 == "True")
                 {
-                    timesokk += "V ";
+                    daysText += "V ";
                 }
 
                 if (registro.Week6 == "True")
                 {
-                    timesokk += "S ";
+                    daysText += "S ";
                 }
 
                 if (registro.Week7 == "True")
                 {
-                    timesokk += "D";
+                    daysText += "D";
                 }
 
                 var minValue = registro.Hourweek.Minutes.ToString() == "0" ? "00" : registro.Hourweek.Minutes.ToString();
-                nexttext = "(" + timesokk + ") " + string.Format("{0}:{1}", registro.Hourweek.Hours, minValue);
+                nexttext = "(" + daysText + ") " + string.Format("{0}:{1}", registro.Hourweek.Hours, minValue);
             }
             else
             {

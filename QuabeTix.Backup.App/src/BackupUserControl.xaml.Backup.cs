@@ -35,7 +35,7 @@ namespace QuabeTix.Backup.App
             // Holds the exception from the components step of the current company. It is reset to
             // null before each company so an earlier failure cannot make the next company take the
             // fallback path.
-            object q = default;
+            object componentsError = default;
             // Dialogs are owned by the topmost window when there is one, so the alert appears
             // above it; otherwise the main window owns them.
             Window topWindow = (Application.Current.Windows.Cast<Window>().FirstOrDefault(win => win.Topmost));
@@ -286,7 +286,7 @@ namespace QuabeTix.Backup.App
 
                                             // Cleared so this company's outcome depends only on
                                             // its own components step.
-                                            q = null;
+                                            componentsError = null;
                                             try
                                             {
                                                 //check values that contains spaces
@@ -335,17 +335,17 @@ namespace QuabeTix.Backup.App
                                                     }
                                                 }
                                             }
-                                            catch (Exception asd)
+                                            catch (Exception componentsException)
                                             {
                                                 // The exception is kept rather than rethrown, so a
                                                 // components failure only gets reported and the main
                                                 // database backup still gets zipped.
-                                                q = asd;
+                                                componentsError = componentsException;
                                             }
                                             // On a components failure the user sees the message,
                                             // and the zip is built with the same SetToa variant
                                             // the product uses on success.
-                                            if (q is Exception ex)
+                                            if (componentsError is Exception ex)
                                             {
                                                 await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                                 {
@@ -376,7 +376,7 @@ namespace QuabeTix.Backup.App
                                             }
                                             else
                                             {
-                                                q = null;
+                                                componentsError = null;
 
                                                 // Factura and AdminPAQ use the FE variant with a
                                                 // fixed origin label and the company Name. All other

@@ -48,13 +48,13 @@ namespace QuabeTix.Backup.App
                 list1 = _mainWindowViewModel.SchedulerDates.Where(q => q.Alias == generaldatabase.DataBase && q.ProductName.Equals("BriteVex® BD Generales")).ToList();
 
                 string showadd = "Hidden";
-                var itemownCollection = new ObservableCollection<SchedulerDate>(list1);
+                var schedulerDatesCollection = new ObservableCollection<SchedulerDate>(list1);
 
                 IConfigurationWindowsViewModel vm = App.ServiceProvider.GetService<IConfigurationWindowsViewModel>();
                 vm.title = "Config. Límite Respaldos"; //define el título de la ventana 
 
                 vm.backupLimitWindowViewModel = App.ServiceProvider.GetService<IBackupLimitWindowsViewModel>();
-                vm.backupLimitWindowViewModel.schedulerDates = itemownCollection;
+                vm.backupLimitWindowViewModel.schedulerDates = schedulerDatesCollection;
                 vm.backupLimitWindowViewModel.showadd = showadd;
                 vm.backupLimitWindowViewModel.globalConfiguration = false;
                 vm.backupLimitWindowViewModel.TagTitleResource = "Base de datos";
@@ -132,7 +132,7 @@ namespace QuabeTix.Backup.App
 
                 List<SchedulerDate> list1 = null;
 
-                Guid Guidwhew;
+                Guid companyGuid;
 
                 TextBlock Sended = (TextBlock)sender;
                 var MySendData = Sended.DataContext;
@@ -147,7 +147,7 @@ namespace QuabeTix.Backup.App
                 var directoryBasePath = dataparse.DirectoryBase;
                 var productNamePath = ProductsID.GetProductName(dataparse.ProductID.ToString().ToUpper());
 
-                Guidwhew = Guid.Empty;
+                companyGuid = Guid.Empty;
                 string showadd = "Visible";
 
                 List<Product> products = await _mainWindowViewModel.GetProductsDatabaseCache();
@@ -185,14 +185,14 @@ namespace QuabeTix.Backup.App
                 if (!string.IsNullOrEmpty(GUIDDSL))
                 {
                     showadd = "Visible";
-                    Guidwhew = new Guid(GUIDDSL);
+                    companyGuid = new Guid(GUIDDSL);
 
-                    list1 = _mainWindowViewModel.SchedulerDates.Where(q => q.Alias == Alias && q.GUID.Equals(Guidwhew)).ToList();
+                    list1 = _mainWindowViewModel.SchedulerDates.Where(q => q.Alias == Alias && q.GUID.Equals(companyGuid)).ToList();
                 }
                 else
                 {
                     showadd = "Hidden";
-                    Guidwhew = new Guid("00000000-0000-0000-0000-000000000000");
+                    companyGuid = new Guid("00000000-0000-0000-0000-000000000000");
                     // An empty Alias falls back to Name, the same key the duplicate check uses. A
                     // null Alias is not replaced, since only "" is tested.
                     Alias = Alias == "" ? name : Alias;
@@ -280,7 +280,7 @@ namespace QuabeTix.Backup.App
                 // full list.
                 SchedulerExecute = _mainWindowViewModel.SchedulerExecutes.ToList();
 
-                Guid Guidwhew;
+                Guid companyGuid;
 
                 TextBlock Sended = (TextBlock)sender;
                 var MySendData = Sended.DataContext;
@@ -293,7 +293,7 @@ namespace QuabeTix.Backup.App
                 var directoryBasePath = dataparse.DirectoryBase;
                 var productNamePath = ProductsID.GetProductName(dataparse.ProductID.ToString().ToUpper());
 
-                Guidwhew = Guid.Empty;
+                companyGuid = Guid.Empty;
                 string showbitacoralast = "Visible";
                 // showadd holds the grid flag and showbitacoralast holds the visibility string;
                 // both are hidden together when the company has no GUIDDSL.
@@ -303,9 +303,9 @@ namespace QuabeTix.Backup.App
                 {
                     showbitacoralast = "Visible";
                     showadd = true;
-                    Guidwhew = new Guid(GUIDDSL);
+                    companyGuid = new Guid(GUIDDSL);
 
-                    list1 = _mainWindowViewModel.SchedulerDates.Where(q => q.Alias == Alias && q.GUID.Equals(Guidwhew)).ToList(); //return list
+                    list1 = _mainWindowViewModel.SchedulerDates.Where(q => q.Alias == Alias && q.GUID.Equals(companyGuid)).ToList(); //return list
 
 
                     // Date is a string; if any entry fails to convert, the sorted query throws and
@@ -314,18 +314,18 @@ namespace QuabeTix.Backup.App
                     try
                     {
                         //primeraordenacion
-                        list2 = _mainWindowViewModel.BitacoraSchedulers.Where(q => q.Alias == Alias && !q.Comment.Contains("--borrado--") && q.GUIDDSL.ToLower().Equals(Guidwhew.ToString().ToLower())).OrderByDescending(o => Convert.ToDateTime(o.Date)).ToList(); //return list 
+                        list2 = _mainWindowViewModel.BitacoraSchedulers.Where(q => q.Alias == Alias && !q.Comment.Contains("--borrado--") && q.GUIDDSL.ToLower().Equals(companyGuid.ToString().ToLower())).OrderByDescending(o => Convert.ToDateTime(o.Date)).ToList(); //return list 
                     }
                     catch (Exception)
                     {
-                        list2 = _mainWindowViewModel.BitacoraSchedulers.Where(q => q.Alias == Alias && !q.Comment.Contains("--borrado--") && q.GUIDDSL.ToLower().Equals(Guidwhew.ToString().ToLower())).ToList(); //return list 
+                        list2 = _mainWindowViewModel.BitacoraSchedulers.Where(q => q.Alias == Alias && !q.Comment.Contains("--borrado--") && q.GUIDDSL.ToLower().Equals(companyGuid.ToString().ToLower())).ToList(); //return list 
                     }
                 }
                 else
                 {
                     showbitacoralast = "Hidden";
                     showadd = false;
-                    Guidwhew = new Guid("00000000-0000-0000-0000-000000000000");
+                    companyGuid = new Guid("00000000-0000-0000-0000-000000000000");
                     Alias = Alias == "" ? name : Alias;
 
                     list1 = _mainWindowViewModel.SchedulerDates.Where(q => q.Alias == Alias
@@ -336,16 +336,16 @@ namespace QuabeTix.Backup.App
                         // Without a GUIDDSL the log is filtered by product, RFC and the empty GUID
                         // as well, so entries of other companies sharing the same alias stay out.
                         list2 = _mainWindowViewModel.BitacoraSchedulers.Where(q => q.Alias == Alias && productNamePath.Equals(q.ProductName) 
-                        && !q.Comment.Contains("--borrado--") && q.RFC == RFC && q.GUIDDSL.ToLower().Equals(Guidwhew.ToString().ToLower())).OrderByDescending(o => Convert.ToDateTime(o.Date)).ToList(); //return list 
+                        && !q.Comment.Contains("--borrado--") && q.RFC == RFC && q.GUIDDSL.ToLower().Equals(companyGuid.ToString().ToLower())).OrderByDescending(o => Convert.ToDateTime(o.Date)).ToList(); //return list 
                     }
                     catch (Exception)
                     {
                         list2 = _mainWindowViewModel.BitacoraSchedulers.Where(q => q.Alias == Alias && productNamePath.Equals(q.ProductName) 
-                        && !q.Comment.Contains("--borrado--") && q.RFC == RFC && q.GUIDDSL.ToLower().Equals(Guidwhew.ToString().ToLower())).ToList(); //return list 
+                        && !q.Comment.Contains("--borrado--") && q.RFC == RFC && q.GUIDDSL.ToLower().Equals(companyGuid.ToString().ToLower())).ToList(); //return list 
                     }
                 }
 
-                var itemownCollection = new ObservableCollection<SchedulerDate>(list1);
+                var schedulerDatesCollection = new ObservableCollection<SchedulerDate>(list1);
                 var itemCollection = new ObservableCollection<BitacoraScheduler>(list2);
                 var schedulerexecutecollection = new ObservableCollection<SchedulerExecute>(SchedulerExecute);
 
@@ -354,7 +354,7 @@ namespace QuabeTix.Backup.App
                 vm.title = "Config. Respaldos Programados"; //define el título de la ventana 
 
                 IBitacoraSchedulerViewModel bitacoraschedulerViewModel = App.ServiceProvider.GetService<IBitacoraSchedulerViewModel>();
-                vm.schedulerViewModel.schedulerDates = itemownCollection;
+                vm.schedulerViewModel.schedulerDates = schedulerDatesCollection;
                 vm.schedulerViewModel.bitacora = itemCollection;
                 vm.schedulerViewModel.schedulerexecute = schedulerexecutecollection;
                 vm.schedulerViewModel.showadd = showbitacoralast;

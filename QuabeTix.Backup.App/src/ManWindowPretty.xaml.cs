@@ -378,7 +378,7 @@ namespace QuabeTix.Backup.App
         private async Task msgFooterAsync()
         {
             string msg = "";
-            string rig = "";
+            string footerPrefix = "";
             footer.Text = "";
 
             try
@@ -402,7 +402,7 @@ namespace QuabeTix.Backup.App
             {
                 var config = string.IsNullOrEmpty(SettingsUtil.Configuration["Demo:ShowMsg"]) ? SettingsUtil.ConfigurationInstall["Demo:ShowMsg"].Trim() : SettingsUtil.Configuration["Demo:ShowMsg"].Trim();
                 var valueend = CryptoUtility.DecryptRijndael(config, "");
-                rig = string.IsNullOrEmpty(valueend) ? rig : valueend;
+                footerPrefix = string.IsNullOrEmpty(valueend) ? footerPrefix : valueend;
             }
             catch (Exception ex) { }
 
@@ -418,7 +418,7 @@ namespace QuabeTix.Backup.App
             }
             catch (Exception ex) { }
 
-            footer.Text = rig + " v " + Assembly.GetEntryAssembly().GetName().Version.ToString();
+            footer.Text = footerPrefix + " v " + Assembly.GetEntryAssembly().GetName().Version.ToString();
         }
         private void loginSuccessPrepareData()
         {

@@ -805,8 +805,8 @@ namespace QuabeTix.Backup.WindowsService
 		{
 			try
 			{
-				List<EmailAlert> lse = await _repository.GetAllAsync<EmailAlert>();
-				if (lse == null || lse.Count == 0)
+				List<EmailAlert> emailAlerts = await _repository.GetAllAsync<EmailAlert>();
+				if (emailAlerts == null || emailAlerts.Count == 0)
 				{
 					return;
 				}
@@ -868,7 +868,7 @@ namespace QuabeTix.Backup.WindowsService
 				List<SchedulerDate> schedulersset = await prepareSchedulerData(schedulerdate);
 
 
-				if (lse == null || lse.Count == 0)
+				if (emailAlerts == null || emailAlerts.Count == 0)
 				{
 					lsea[0].UTS = DateTime.Now;
 					await _repository.UpdateAsync<EmailAlertExecute>(lsea);
@@ -920,7 +920,7 @@ namespace QuabeTix.Backup.WindowsService
 				string to = string.Empty;
 				string emailMessage = string.Empty;
 
-				var lseToSend = lse.Where(x => x.ResumenSamanalErrores).ToList();
+				var lseToSend = emailAlerts.Where(x => x.ResumenSamanalErrores).ToList();
 				if (lseToSend.Count() > 0)
 				{
 					sentMail = true;
@@ -1016,7 +1016,7 @@ namespace QuabeTix.Backup.WindowsService
 				to = string.Empty;
 				emailMessage = string.Empty;
 
-				lseToSend = lse.Where(x => x.ResumenSamanalExitos).ToList();
+				lseToSend = emailAlerts.Where(x => x.ResumenSamanalExitos).ToList();
 				if (lseToSend.Count() > 0)
 				{
 					sentMail = true;
@@ -1293,10 +1293,10 @@ namespace QuabeTix.Backup.WindowsService
 			}
 			else
 			{
-				var lstks = await _repository.GetAllAsync<AccessOauthToken>();
-				if (lstks.Count() > 0)
+				var tokens = await _repository.GetAllAsync<AccessOauthToken>();
+				if (tokens.Count() > 0)
 				{
-					AccessOauthToken tok = lstks[0];
+					AccessOauthToken tok = tokens[0];
 					tok.recalculateDates();
 					DateTime now = DateTime.Now;
 					// Renews only when the access token has expired while the refresh token is

@@ -26,7 +26,7 @@ namespace QuabeTix.Backup.Core
         private async Task UploadFileAsync(string objectapigateway, string zippath, string keyName, string productname, string padding, string encryptedPWD, string jsonList, string ResourceOrigin)
         {
             string exmsg = "";
-            Credentials ObjJson = JsonConvert.DeserializeObject<Credentials>(objectapigateway.ToString());
+            Credentials credentials = JsonConvert.DeserializeObject<Credentials>(objectapigateway.ToString());
             var listServerObjects = await ListObjectsAsync(objectapigateway, true, ResourceOrigin);
             SchedulerDate SchedulerDate = await UpdateFileGetBackupsLimitNumber(keyName, productname);
             List<CloudBackup> backupsToDelete; 
@@ -67,7 +67,7 @@ namespace QuabeTix.Backup.Core
             DateTime startTime = DateTime.UtcNow;
             var timer = Stopwatch.StartNew();           
             productname = ExtensionClass.ReplaceAccents(productname);
-            var bucketName = ObjJson.bucketName;
+            var bucketName = credentials.bucketName;
 
             var endpoint = string.Empty;
 
@@ -90,10 +90,10 @@ namespace QuabeTix.Backup.Core
                         await _trackingUtil.WriteAsync(new Tracking(TrackingType.Information, "End leftover backup to delete", ""));
                     }
 
-                    s3Client = new AmazonS3Client(ObjJson.AccessKeyId, ObjJson.SecretAccessKey, ObjJson.SessionToken, Amazon.RegionEndpoint.USEast1);
+                    s3Client = new AmazonS3Client(credentials.AccessKeyId, credentials.SecretAccessKey, credentials.SessionToken, Amazon.RegionEndpoint.USEast1);
 
                     endpoint = s3Client.Config.DetermineServiceURL();
-                    var pathbucket = ObjJson.licenseId + "/" + keyName;
+                    var pathbucket = credentials.licenseId + "/" + keyName;
                     var users = new List<UploadPartResponse>();
 
 
@@ -366,10 +366,10 @@ namespace QuabeTix.Backup.Core
             {
                 try
                 {
-                    Credentials ObjJson = JsonConvert.DeserializeObject<Credentials>(objectapigateway.ToString());
+                    Credentials credentials = JsonConvert.DeserializeObject<Credentials>(objectapigateway.ToString());
 
                     var vvv = _token.AccessToken.Claims[5].Value;
-                    var user = new { licenseId = ObjJson.licenseId == null ? "" : ObjJson.licenseId, file };
+                    var user = new { licenseId = credentials.licenseId == null ? "" : credentials.licenseId, file };
                     var content = new StringContent(JsonConvert.SerializeObject(user), System.Text.Encoding.UTF8, "application/json");
                     var response = await client.PostAsync(actionUrl, content);
                     var responseString = await response.Content.ReadAsStringAsync();
@@ -416,8 +416,8 @@ namespace QuabeTix.Backup.Core
                     var vvv = _token.AccessToken.Claims[5].Value;
                     var body = new { fileSize, product };
                     var content = new StringContent(JsonConvert.SerializeObject(body), System.Text.Encoding.UTF8, "application/json");
-                    var test = await client.PostAsync(actionUrl, content);
-                    result = await test.Content.ReadAsStringAsync();
+                    var httpResponse = await client.PostAsync(actionUrl, content);
+                    result = await httpResponse.Content.ReadAsStringAsync();
 
                     response = Decimal.Parse(result);
                     success = true;

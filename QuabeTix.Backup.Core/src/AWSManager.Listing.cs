@@ -168,11 +168,11 @@ namespace QuabeTix.Backup.Core
                         }
                         noIteracionesObtenidas++;
                     }
-                    catch (Exception exmini)
+                    catch (Exception objectException)
                     {
                         await _trackingUtil.WriteAsync(new Tracking(TrackingType.Process, "S3 Objects Metadata obtained error: " + obj.Key, nameof(ListObjectsAsync)));
-                        await _trackingUtil.WriteAsync(new Tracking(TrackingType.Exception, exmini.Message, exmini.ToString()));
-                        _trackingUtil.TrackException(exmini);
+                        await _trackingUtil.WriteAsync(new Tracking(TrackingType.Exception, objectException.Message, objectException.ToString()));
+                        _trackingUtil.TrackException(objectException);
 
                     }
 

@@ -466,8 +466,8 @@ namespace QuabeTix.Backup.Core
             bool success = false;
             DateTime startTime = DateTime.UtcNow;
             Stopwatch timer = Stopwatch.StartNew();
-            var statesetings = string.IsNullOrEmpty(SettingsUtil.Configuration["AWS:CredentialsEndpoint"]) ? SettingsUtil.ConfigurationInstall["AWS:CredentialsEndpoint"].Trim() : SettingsUtil.Configuration["AWS:CredentialsEndpoint"].Trim();
-            string actionUrl = statesetings.DecryptRijndael("");
+            var encryptedEndpoint = string.IsNullOrEmpty(SettingsUtil.Configuration["AWS:CredentialsEndpoint"]) ? SettingsUtil.ConfigurationInstall["AWS:CredentialsEndpoint"].Trim() : SettingsUtil.Configuration["AWS:CredentialsEndpoint"].Trim();
+            string actionUrl = encryptedEndpoint.DecryptRijndael("");
 
             HttpClient httpClient = new HttpClient();
             string contents = string.Empty;

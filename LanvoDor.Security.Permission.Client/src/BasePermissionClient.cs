@@ -1,7 +1,7 @@
 using Base = LanvoDor.Common.Base.Schema;
 using Serialize.Linq.Nodes;
 using System;
-using NodeCommons = LanvoDor.Common.Base.Schema;
+using CommonSchema = LanvoDor.Common.Base.Schema;
 using LanvoDor.Common.Proxy;
 using LanvoDor.Common.Config;
 using LanvoDor.Common.Library.Public;
@@ -43,16 +43,16 @@ namespace LanvoDor.Security.Permission.Client
         /// </summary>
         public BasePermissionClient() {}
 
-        protected NodeCommons.Parameters.Base.QueryParams SetQueryParams(string expression, Guid identityWorkID, NodeCommons.Parameters.Base.PagingParams pagingParams = null)
+        protected CommonSchema.Parameters.Base.QueryParams SetQueryParams(string expression, Guid identityWorkID, CommonSchema.Parameters.Base.PagingParams pagingParams = null)
         {
-            NodeCommons.Parameters.Base.QueryParams l_queryParams = new NodeCommons.Parameters.Base.QueryParams(identityWorkID, expression, pagingParams);
+            CommonSchema.Parameters.Base.QueryParams l_queryParams = new CommonSchema.Parameters.Base.QueryParams(identityWorkID, expression, pagingParams);
             return l_queryParams;
         }
         /// <summary>
         /// The expression tree is serialized to JSON with Newtonsoft and passed on as text. Both
         /// overloads then build the same QueryParams.
         /// </summary>
-        protected NodeCommons.Parameters.Base.QueryParams SetQueryParams(ExpressionNode expressionNode, Guid identityWorkID, NodeCommons.Parameters.Base.PagingParams pagingParams = null)
+        protected CommonSchema.Parameters.Base.QueryParams SetQueryParams(ExpressionNode expressionNode, Guid identityWorkID, CommonSchema.Parameters.Base.PagingParams pagingParams = null)
         {
             return this.SetQueryParams(
                 JsonSerializer.SerializeObjectNewtonsoft(expressionNode),

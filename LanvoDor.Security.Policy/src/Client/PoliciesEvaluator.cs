@@ -314,14 +314,14 @@ namespace LanvoDor.Security.Policy.Client
         private static void ValidatePolicyObject(Schema.Policy policy, Guid policyID)
         {
             ValidatePolicyObjectByCondition(policy == null, MethodInfo.GetCurrentMethod().Name, $"La política: {policyID} no existe.");
-            // StatusID 2 is treated as inactive; all other values are accepted.
-            ValidatePolicyObjectByCondition(policy.StatusID == 2, MethodInfo.GetCurrentMethod().Name, "La política se encuentra inactiva.");
+            // Only StatusID Inactive (2) is rejected; all other values are accepted.
+            ValidatePolicyObjectByCondition(policy.StatusID == (int)PolicyEnums.Status.Inactive, MethodInfo.GetCurrentMethod().Name, "La política se encuentra inactiva.");
         }
         private static void ValidatePolicyObjectByCondition(bool condition, string errorTitle, string errorMessage)
         {
             if (condition)
             {
-                ManagerException.Throw<PolicyException>(MethodInfo.GetCurrentMethod(), errorMessage, 300);
+                ManagerException.Throw<PolicyException>(MethodInfo.GetCurrentMethod(), errorMessage, ExceptionConstants.POLICYERRORCODE);
             }
         }
         #endregion

@@ -48,7 +48,7 @@ namespace LanvoDor.Security.Policy.Expression.Expressions.Formulas
                 string message = $"{"Error en la ejecución del servicio."}: {e.ToString()}";
                 // Any failure, from configuration, login, token parsing or the call itself, is
                 // rethrown as a PolicyException carrying the full exception text.
-                ManagerException.Throw<PolicyException>(MethodInfo.GetCurrentMethod(), message, 300);
+                ManagerException.Throw<PolicyException>(MethodInfo.GetCurrentMethod(), message, ExceptionConstants.POLICYERRORCODE);
             }
             return resultFromService;
         }

@@ -181,11 +181,11 @@ namespace QuabeTix.Backup.App
                 this._mainWindowViewModel.Products = new ObservableCollection<QuabeTix.Backup.Schema.Product>();
                 List<IProductContants> ProductContans = new List<IProductContants>()
         {
-          (IProductContants) new ProductContants.Contabilidad(),
-          (IProductContants) new ProductContants.Comercial(),
-          (IProductContants) new ProductContants.Nominas(),
-          (IProductContants) new ProductContants.Facturacion(),
-          (IProductContants) new ProductContants.AdminPAQ()
+          new ProductContants.Contabilidad(),
+          new ProductContants.Comercial(),
+          new ProductContants.Nominas(),
+          new ProductContants.Facturacion(),
+          new ProductContants.AdminPAQ()
         };
                 // The view model is assigned only once, so bindings to an existing DataContext are
                 // kept across refreshes.

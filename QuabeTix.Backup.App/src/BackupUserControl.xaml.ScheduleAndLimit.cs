@@ -152,8 +152,6 @@ namespace QuabeTix.Backup.App
 
                 List<Product> products = await _mainWindowViewModel.GetProductsDatabaseCache();
 
-                List<Product> Sfd = products;
-
 
                 // Companies with no Alias, and those of products whose name contains "factura
                 // electrónica" or "adminpaq", are compared by Name instead, so the duplicate check
@@ -161,7 +159,7 @@ namespace QuabeTix.Backup.App
                 string aliasRevisar = string.IsNullOrEmpty(dataparse.Alias) || productNamePath.ToLower().Contains("factura electrónica") || productNamePath.ToLower().Contains("adminpaq") ? dataparse.Name : dataparse.Alias;
 
 
-                Product productAux = Sfd.Where(q => productNamePath.Equals(q.Name)).FirstOrDefault();
+                Product productAux = products.Where(q => productNamePath.Equals(q.Name)).FirstOrDefault();
 
                 if (productAux != null)
                 {

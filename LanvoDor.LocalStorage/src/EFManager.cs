@@ -767,33 +767,17 @@ namespace LanvoDor.LocalStorage
             // The first order is built with OrderBy and each later one is added with ThenBy.
             foreach (var param in OrderParamsList)
             {
-                theQuery = theQuery == query ? OrderBy(query, param.Property, param.Ascending) : ThenBy(theQuery, param.Property, param.Ascending);
+                theQuery = OrderBy(theQuery, param.Property, param.Ascending, theQuery == query ? "OrderBy" : "ThenBy");
             }
 
             return theQuery;
         }
-
-        private IQueryable<T> ThenBy<T>(IQueryable<T> query, string propertyName, bool ascending)
-        {
-            try
-            {
-                var parameter = Expression.Parameter(typeof(T));
-                var property = Expression.PropertyOrField(parameter, propertyName);
-                var resultMethod = ascending ? "ThenBy" : "ThenByDescending";
-                MethodCallExpression result = Expression.Call(typeof(Queryable), resultMethod, new Type[] { typeof(T), property.Type }, query.Expression,
-                    Expression.Quote(Expression.Lambda(property, parameter)));
-                return query.Provider.CreateQuery<T>(result);
-            }
-            catch
-            {
-                return query;
-            }
-        }
         /// <summary>
-        /// This builds a call to Queryable.OrderBy or OrderByDescending for a member named at
-        /// runtime. If the name is not a property or field of T, the query comes back unordered.
+        /// This builds a call to Queryable.OrderBy or OrderByDescending (or, given "ThenBy",
+        /// ThenBy or ThenByDescending) for a member named at runtime. If the name is not a
+        /// property or field of T, the query comes back as it was.
         /// </summary>
-        IQueryable<T> OrderBy<T>(IQueryable<T> query, string propertyName, bool ascending)
+        IQueryable<T> OrderBy<T>(IQueryable<T> query, string propertyName, bool ascending, string method = "OrderBy")
         {
             try
             {
@@ -802,7 +786,7 @@ namespace LanvoDor.LocalStorage
                 var property = Expression.PropertyOrField(parameter, propertyName);
                 var propExpression = Expression.Lambda(property, parameter);
                 var resultType = new Type[] { type, property.Type };
-                var resultMethod = ascending ? "OrderBy" : "OrderByDescending";
+                var resultMethod = ascending ? method : method + "Descending";
                 MethodCallExpression result = Expression.Call(typeof(Queryable), resultMethod, resultType, query.Expression,
                     Expression.Quote(propExpression));
                 return query.Provider.CreateQuery<T>(result);

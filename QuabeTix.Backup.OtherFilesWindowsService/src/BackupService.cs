@@ -566,9 +566,6 @@ namespace QuabeTix.Backup.OtherFilesWindowsService
                                 await _token.CloseSessionAsync(false);
                                 await _trackingUtil.WriteAsync(new Tracking(TrackingType.Error, "Ocurrió un error al generar los respaldos", i.Exception.ToString()));
                             }
-                            // A timer is created here after the upload completes; the finally
-                            // block replaces it with the one that stays.
-                            _timer = new Timer(DoWork, null, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS), TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
                         }
                         ).Unwrap();
                     }
@@ -579,7 +576,6 @@ namespace QuabeTix.Backup.OtherFilesWindowsService
                 }
                 finally
                 {
-                    _timer?.Dispose();
                     _timer = new Timer(DoWork, null, TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS), TimeSpan.FromSeconds(TIME_TO_CHECK_IN_SECONDS));
                 }
             }

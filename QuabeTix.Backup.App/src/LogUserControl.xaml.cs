@@ -91,7 +91,7 @@ namespace QuabeTix.Backup.App
                     if (string.IsNullOrEmpty(oneRecord.CompanyAlias)){//It was a company deleted ==> try to find it
                         Regex reg = new Regex("[0-9]{8}T[0-9]{6}_.+$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
                         Match m = reg.Match(oneRecord.Detail);
-                        aliasRfc = oneRecord.Detail.Replace(m.Value, "");
+                        aliasRfc = m.Success ? oneRecord.Detail.Replace(m.Value, "") : oneRecord.Detail;
 
                         if (aliasRfc == "BDG_CompacWAdmin")
                         {

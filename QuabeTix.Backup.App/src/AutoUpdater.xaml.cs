@@ -196,11 +196,6 @@ namespace QuabeTix.Backup.App
                     {
                         webClient.DownloadFile(downloadUrl, downloadsFolder + "\\" + onlyFileName);
 
-                        this.Dispatcher.Invoke(() =>
-                        {
-                            System.Windows.Application.Current.Shutdown();
-                        });
-
                         Process p = new System.Diagnostics.Process();
                         p.StartInfo = new System.Diagnostics.ProcessStartInfo(downloadsFolder + "\\" + onlyFileName)
                         {
@@ -209,6 +204,11 @@ namespace QuabeTix.Backup.App
                             WindowStyle = ProcessWindowStyle.Hidden
                         };
                         p.Start();
+
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            System.Windows.Application.Current.Shutdown();
+                        });
                     }
                     catch (Exception ex)
                     {

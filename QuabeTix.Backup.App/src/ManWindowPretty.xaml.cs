@@ -313,7 +313,8 @@ namespace QuabeTix.Backup.App
 
             catch (Exception ex)
             {
-                throw ex;
+                ShowLoader(false, "");
+                _trackingUtil.TrackException(ex);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using LanvoDor.Common.Base.Schema.Parameters.Base;
 using LanvoDor.Common.Library.Public;
 using LanvoDor.Security.Permission.Client;
@@ -85,6 +86,19 @@ namespace Platform.Tests
             var rejected = Assert.Throws<PolicyException>(() => PoliciesEvaluator.ValidatePolicy(new List<ValidateRequiredObjects> { new ValidateRequiredObjects { Object = 50 } }, xml, false));
 
             Assert.Equal(policy.ID, rejected.policyExpressionExceptionList.Single().PolicyID);
+        }
+
+        [Fact]
+        public void AnObjectToValidateCrossesTheDataContractSerializer()
+        {
+            var serializer = new DataContractSerializer(typeof(ValidateRequiredObjects));
+            var stream = new MemoryStream();
+
+            serializer.WriteObject(stream, new ValidateRequiredObjects { Object = 150, TypeNameOptional = "@monto" });
+            stream.Position = 0;
+            var copy = (ValidateRequiredObjects)serializer.ReadObject(stream);
+
+            Assert.Equal(((object)150, "@monto"), (copy.ConvertedObject, copy.TypeName));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace LanvoDor.Security.Policy.Schema
     {
         /// <summary>
         /// Type, ConvertedObject and TypeName all dereference Object, so it must be set before any
-        /// of them is read.
+        /// of them is read. They have no setter, so only Object and TypeNameOptional are data members.
         /// </summary>
         [DataMember]
         public object Object { get; set; }
@@ -18,7 +18,6 @@ namespace LanvoDor.Security.Policy.Schema
         /// <summary>
         /// Obtiene el tipo del objeto
         /// </summary>
-        [DataMember]
         public Type Type { get { return this.Object.GetType(); } }
 
         /// <summary>
@@ -30,13 +29,11 @@ namespace LanvoDor.Security.Policy.Schema
         /// <summary>
         /// Obtiene el objeto convertido o mismo objeto
         /// </summary>
-        [DataMember]
         public object ConvertedObject { get { return Convert.ChangeType(Object, Type); } }
 
         /// <summary>
         /// Obtiene el nombre para poner dentro de la política de validación
         /// </summary>
-        [DataMember]
         public string TypeName
         {
             // This is the lambda parameter name the expression uses. For example, int gives

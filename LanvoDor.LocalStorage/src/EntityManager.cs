@@ -544,10 +544,11 @@ namespace LanvoDor.LocalStorage
         /// <typeparam name="U">classs store procedure</typeparam>
         /// <typeparam name="X">class retorno store procedure</typeparam>
         /// <param name="storeprocedureParams">lista de parámetros store procedure</param>
+        /// <param name="identityWorkID">identity whose connection runs the procedure</param>
         /// <returns></returns>
-        public ObjectQueryResultEntities ExecuteSPReturn<U, X>(List<U> storeprocedureParams) where X : class where U : class
+        public ObjectQueryResultEntities ExecuteSPReturn<U, X>(List<U> storeprocedureParams, Guid identityWorkID = default(Guid)) where X : class where U : class
         {
-            var parameters = efManager.ExecuteSPReturn<U, X>(storeprocedureParams, Guid.Empty);
+            var parameters = efManager.ExecuteSPReturn<U, X>(storeprocedureParams, identityWorkID);
 
             return parameters;
         }

@@ -194,7 +194,7 @@ namespace LanvoDor.LocalStorage
         {
             var identity = identityWorkID;
             var result = new List<X>();
-            var listJsonStrings = entityManager.ExecuteSPReturn<U, X>(procedureParameters);
+            var listJsonStrings = entityManager.ExecuteSPReturn<U, X>(procedureParameters, identity);
             foreach (var jsonResult in listJsonStrings.ResultEntities)
             {
                 result.Add(JsonSerializer.DeserializeObject<X>(jsonResult));

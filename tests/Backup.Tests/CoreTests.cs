@@ -75,6 +75,20 @@ namespace Backup.Tests
         }
 
         [Fact]
+        public async Task NewProductWithoutPasswordStoresItsCompanyPasswordsEncrypted()
+        {
+            var repository = new Repository();
+            var product = new Product("LORLEREL i® COMERCIAL START PRO") { ID = Guid.NewGuid() };
+            var company = new Company { ID = Guid.NewGuid(), Name = "EMPRESA", ProductID = product.ID, Password = "clave" };
+            product.Companies.Add(company);
+            await repository.AddOrUpdateProductsAsync(new List<Product> { product }, new[] { "Companies" });
+
+            var stored = Assert.Single(await repository.GetAllAsync<Company>(), c => c.ID == company.ID);
+            Assert.Equal(CryptoUtility.EncryptRijndael("clave", "<ENCRYPTION_KEY>"), stored.Password);
+            Assert.Equal("clave", company.Password);
+        }
+
+        [Fact]
         public async Task RunningActionLocksItsNameWithinItsCategory()
         {
             var manager = new RunningActionsValidationsManager(new Repository());

@@ -40,13 +40,17 @@ namespace QuabeTix.Backup.Core.Context
                         // product untouched.
                         Product auxProduct = (Product)product.Clone();
 
-                        // The company list is rebuilt and encrypted only when the product itself
-                        // has a password. A product without one is added from its clone as it
-                        // stands.
+                        // The product's own password is encrypted only when it has one.
                         if (!String.IsNullOrEmpty(auxProduct.Password))
                         {
                             auxProduct.Password = CryptoUtility.EncryptRijndael(auxProduct.Password, "<ENCRYPTION_KEY>");
                             auxProduct.IsEncryptedPassword = true;
+                        }
+                        // The company list is rebuilt and encrypted whenever the product has
+                        // companies, whether or not the product itself has a password. A product
+                        // without companies is added from its clone as it stands.
+                        if (product.Companies != null && product.Companies.Any())
+                        {
                             auxProduct.Companies = new List<Company>();
 
                             // Each company is cloned from the caller's object and encrypted from

@@ -235,6 +235,20 @@ namespace Backup.Tests
             Assert.Equal("PC01", util.GetValueByKey(config, comercial.CONFIG_TYPE, comercial.SERVER_PROPERTY));
             Assert.Equal("COMPAC", util.GetValueByKey(config, comercial.CONFIG_TYPE, comercial.SERVER_INSTANCE));
         }
+
+        [Fact]
+        public async Task ActionLogIsReadFromItsOwnFilesOnly()
+        {
+            var tracking = new TrackingUtil();
+            string name = "Acciones" + Guid.NewGuid().ToString("N");
+            await tracking.WriteTrackingActionAsync(new TrackingAction { Timestamp = DateTime.Now, Action = "Respaldo" }, name);
+            await tracking.WriteTrackingActionAsync(new TrackingAction { Timestamp = DateTime.Now, Action = "Otro" }, "Otro" + name);
+
+            var read = Newtonsoft.Json.JsonConvert.DeserializeObject<List<TrackingAction>>(await tracking.ReadTrackingActionAsync(name, 1));
+            Assert.Equal("Respaldo", Assert.Single(read).Action);
+            File.Delete(Path.Combine(AppContext.BaseDirectory, "Binnacle", name + ".log"));
+            File.Delete(Path.Combine(AppContext.BaseDirectory, "Binnacle", "Otro" + name + ".log"));
+        }
     }
 
     /// <summary>Writes a small dBase III table: character, date and double fields.</summary>

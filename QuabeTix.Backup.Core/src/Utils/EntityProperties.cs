@@ -499,14 +499,14 @@ namespace QuabeTix.Backup.Core.Utils
                     now = now.AddDays(-1);
                 }
                 var minDate = now;
-                var direccionSinArchivo = Path.GetDirectoryName(path) + "\\";
+                var direccionSinArchivo = Path.GetDirectoryName(path) + Path.DirectorySeparatorChar;
                 var dirIndex = Directory.GetFiles(direccionSinArchivo);
                 var dirsSorted = new Dictionary<DateTime, string>();
                 foreach(var file in dirIndex)
                 {
                     var nombreArchivo = file.Replace(direccionSinArchivo, "");
-                    nombreArchivo = nombreArchivo.Substring(0, nombreArchivo.LastIndexOf("."));
-                    if (Regex.IsMatch(file, nombreArchivo + "[^\\.]*\\.log"))
+                    // Only this log and its rotated copies (its name, then a date, then .log).
+                    if (Regex.IsMatch(nombreArchivo, "^" + Regex.Escape(trackingName) + "[^\\.]*\\.log$"))
                     {
                         var infoArchivo = new FileInfo(file);
                         if (!dirsSorted.ContainsKey(infoArchivo.LastWriteTime))

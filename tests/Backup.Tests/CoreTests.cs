@@ -249,6 +249,18 @@ namespace Backup.Tests
             File.Delete(Path.Combine(AppContext.BaseDirectory, "Binnacle", name + ".log"));
             File.Delete(Path.Combine(AppContext.BaseDirectory, "Binnacle", "Otro" + name + ".log"));
         }
+
+        [Fact]
+        public async Task ActionLogEndingInThePeriodIsReadAsWellFormedJson()
+        {
+            var tracking = new TrackingUtil();
+            string name = "Acciones" + Guid.NewGuid().ToString("N");
+            await tracking.WriteTrackingActionAsync(new TrackingAction { Timestamp = DateTime.Now, Action = "Respaldo" }, name);
+
+            string data = await tracking.ReadTrackingActionAsync(name, 1);
+            Assert.Equal("Respaldo", System.Text.Json.JsonDocument.Parse(data).RootElement[0].GetProperty("Action").GetString());
+            File.Delete(Path.Combine(AppContext.BaseDirectory, "Binnacle", name + ".log"));
+        }
     }
 
     /// <summary>Writes a small dBase III table: character, date and double fields.</summary>

@@ -548,6 +548,11 @@ namespace QuabeTix.Backup.Core.Utils
                         break;
                     }
                 }
+                // A file read in the period to its end leaves its last record's comma.
+                if (foundRecords[foundRecords.Length - 1] == ',')
+                {
+                    foundRecords.Remove(foundRecords.Length - 1, 1);
+                }
                 foundRecords.Append("]");
                 return foundRecords.ToString();
             }

@@ -186,17 +186,17 @@ namespace QuabeTix.Backup.Core.Utils
                         return tipoInstalacion.ToString() == "3" ? true : false;
 
                     }
+                    else if (productConstant.INSTALLED_NAME.ToLower().Contains("comercial pro"))
+                    {
+
+                        return true;
+                    }
                     else if (productConstant.INSTALLED_NAME.ToLower().Contains("comercial"))
                     {
                         string patch = new ProductContants.Comercial().ROOT_REGISTRY_PATH_VERSION;
                         string tipoInstalacion = registryUtil.GetKeyByPath(patch, "TIPOINSTALACION");
                         return tipoInstalacion.ToString() == "303" ? true : false;
 
-                    }
-                    else if (productConstant.INSTALLED_NAME.ToLower().Contains("comercial pro"))
-                    {
-
-                        return true;
                     }
                     else if (productConstant.INSTALLED_NAME.ToLower().Contains("nóminas"))
                     {

@@ -233,7 +233,7 @@ namespace QuabeTix.Backup.Core
                         };
                         exmsg = "Falló la carga de los respaldos, por favor valida que la velocidad" + Environment.NewLine + "de subida de tu conexión sea igual o mayor a 3 mbps e" + Environment.NewLine + "inténtalo de nuevo.";
                         await s3Client.AbortMultipartUploadAsync(abort);
-
+                        throw;
 
                     }
                     success = true;

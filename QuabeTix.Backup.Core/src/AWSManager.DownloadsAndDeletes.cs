@@ -101,11 +101,12 @@ namespace QuabeTix.Backup.Core
                     trackingActionMeasurements.FileSize = Math.Round((decimal)FileSizes / ((decimal)1024 * (decimal)1024), 2);
 
                     _trackingUtil.TrackEvent(trackingAction, trackingActionMeasurements, true);
-                    await Task.Run(() =>
+                    Task zip = Task.Run(() =>
                     {
                         ZipFile.CreateFromDirectory(
                             PathInstallWithNameFolder, downloadPathWithName + ".zip");
-                    }).ContinueWith(async (i) =>
+                    });
+                    await zip.ContinueWith(async (i) =>
                     {
                         try
                         {
@@ -140,6 +141,7 @@ namespace QuabeTix.Backup.Core
                         Directory.Delete(PathInstallWithNameFolder, true);
                     }
 
+                    await zip;
                     return true;
                 }
                 else

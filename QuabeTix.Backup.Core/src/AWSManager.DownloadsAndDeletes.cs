@@ -726,6 +726,10 @@ namespace QuabeTix.Backup.Core
                 var result = await httpClient.PostAsync(actionUrl, httpContent);
 
                 var contents = await result.Content.ReadAsStringAsync();
+                if (!result.IsSuccessStatusCode)
+                {
+                    throw new Exception("Error al eliminar " + namefile + ": " + contents);
+                }
                 success = true;
 
                 await _trackingUtil.WriteAsync(new Tracking(TrackingType.Info, "Object Deleted: " + namefile, "DeleteObjects"));

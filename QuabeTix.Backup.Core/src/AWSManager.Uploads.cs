@@ -473,7 +473,7 @@ namespace QuabeTix.Backup.Core
             string contents = string.Empty;
             try
             {
-                if (_token.AccessToken.ExpiresOn < DateTime.Now.AddMinutes(-10))
+                if (_token.AccessToken.ExpiresOn < DateTime.Now.AddMinutes(10))
                 {
                     await _token.GetPersistedCredentialsOauth2Async();
                 }

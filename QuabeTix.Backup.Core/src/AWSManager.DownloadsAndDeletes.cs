@@ -602,6 +602,7 @@ namespace QuabeTix.Backup.Core
                                     var result = await GetOtherFilesList(pathfile, OtherFilesTypeResponse.count); //cuantos dependientes aun hay
                                     if (result.Count == 0)
                                     {
+                                        contents = "{\"status\": \"200\"}";
                                         break; //el proceso borró todos los archivos dependientes, se puede dar por borrado
                                     }
                                     else if(result.Count == -1)

@@ -164,7 +164,7 @@ namespace QuabeTix.Backup.Core
 
 
 
-                        break;
+                        return;
                     }
 
 

@@ -244,22 +244,11 @@ namespace Backup.Tests
             await tracking.WriteTrackingActionAsync(new TrackingAction { Timestamp = DateTime.Now, Action = "Respaldo" }, name);
             await tracking.WriteTrackingActionAsync(new TrackingAction { Timestamp = DateTime.Now, Action = "Otro" }, "Otro" + name);
 
-            var read = Newtonsoft.Json.JsonConvert.DeserializeObject<List<TrackingAction>>(await tracking.ReadTrackingActionAsync(name, 1));
-            Assert.Equal("Respaldo", Assert.Single(read).Action);
+            // Parsed strictly, so a comma left after the last record fails too.
+            var read = System.Text.Json.JsonDocument.Parse(await tracking.ReadTrackingActionAsync(name, 1)).RootElement.EnumerateArray();
+            Assert.Equal("Respaldo", Assert.Single(read).GetProperty("Action").GetString());
             File.Delete(Path.Combine(AppContext.BaseDirectory, "Binnacle", name + ".log"));
             File.Delete(Path.Combine(AppContext.BaseDirectory, "Binnacle", "Otro" + name + ".log"));
-        }
-
-        [Fact]
-        public async Task ActionLogEndingInThePeriodIsReadAsWellFormedJson()
-        {
-            var tracking = new TrackingUtil();
-            string name = "Acciones" + Guid.NewGuid().ToString("N");
-            await tracking.WriteTrackingActionAsync(new TrackingAction { Timestamp = DateTime.Now, Action = "Respaldo" }, name);
-
-            string data = await tracking.ReadTrackingActionAsync(name, 1);
-            Assert.Equal("Respaldo", System.Text.Json.JsonDocument.Parse(data).RootElement[0].GetProperty("Action").GetString());
-            File.Delete(Path.Combine(AppContext.BaseDirectory, "Binnacle", name + ".log"));
         }
     }
 
